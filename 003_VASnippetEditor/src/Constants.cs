@@ -1,0 +1,10 @@
+namespace VASnippetEditor
+{
+    class Constants
+    {
+        public static string NoWritePerimissionText
+        {
+            get { return "(locked)"; }
+        }
+    }
+}

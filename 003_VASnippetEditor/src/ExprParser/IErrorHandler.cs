@@ -1,0 +1,9 @@
+using ExprParser.Expression;
+
+namespace ExprParser
+{
+    public interface IErrorHandler
+    {
+        void OnError(string message, Token token);
+    }
+}

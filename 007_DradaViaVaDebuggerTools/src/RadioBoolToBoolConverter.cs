@@ -1,0 +1,34 @@
+using System;
+using System.Windows.Data;
+
+namespace DradaVia.VaDebuggerTools
+{
+    /// <summary>
+    /// Converts a bool to or from a bool, used for radiobutton binding.
+    /// </summary>
+    class RadioBoolToBoolConverter : IValueConverter
+    {
+
+        #region IValueConverter Members
+
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            bool val = (bool)value;
+
+            // The parameter arrives as text from XAML, e.g. "True", and bool.Parse throws if it
+            // isn't a boolean.
+            if (val == bool.Parse(parameter.ToString()))
+                return true;
+
+            return false;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // Runs for the button being checked and writes back the value that button stands for.
+            return bool.Parse(parameter.ToString());
+        }
+
+        #endregion
+    }
+}
