@@ -510,4 +510,26 @@ namespace Dia2Lib {
         [MethodImpl(MethodImplOptions.InternalCall)]
         void get_checksum([In()] uint cbData, out uint pcbData, out byte pbData);
     }
+
+    /// <summary>
+    /// IDiaSymbol
+    /// </summary>
+    [ComImport()]
+    [Guid("CB787B2F-BD6C-4635-BA52-933126BD2DCD")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [TypeIdentifier()]
+    public interface IDiaSymbol
+    {
+    }
+
+    /// <summary>
+    /// IDiaTable
+    /// </summary>
+    [ComImport()]
+    [Guid("4A59FB77-ABAC-469B-A30B-9ECC85BFEF14")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [TypeIdentifier()]
+    public interface IDiaTable
+    {
+    }
 }

@@ -177,7 +177,7 @@ namespace DradaVia.SourceLinks
                      */
                     if (i == next && m != null && m.Success)
                     {
-                        firstUnderscore = name.IndexOf('_', i);
+                        firstUnderscore = name.IndexOf('_', i + 1);
                         if (firstUnderscore >= i)
                         {
                             m = _encRgx.Value.Match(name, firstUnderscore);
