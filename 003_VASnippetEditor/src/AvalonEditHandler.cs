@@ -822,7 +822,7 @@ namespace VASnippetEditor
          }
       }
 
-      internal void UpdateHLRanges(SF_Searching filter, Brush bg_brush)
+      internal void UpdateHLRanges(SF_Searching filter, Brush bg_brush = null)
       {
          m_hl_render.BGBrush = bg_brush;
          m_hl_render.UpdateAsync(filter, m_editor);
@@ -830,7 +830,7 @@ namespace VASnippetEditor
 
       internal void SetLanguage(Snippet.Language language)
       {
-         if (language < 0 || language == Snippet.Language.End)
+         if (language < 0 || language >= Snippet.Language.End)
             return;
 
          try
@@ -841,7 +841,7 @@ namespace VASnippetEditor
 
                if (m_editor.SyntaxHighlighting != null)
                {
-                  if (language == Snippet.Language.CPlusPlus || language == Snippet.Language.CSharp)
+                  if (language == Snippet.Language.Cpp || language == Snippet.Language.CSharp)
                   {
                      var syntaxHighlighting = m_editor.SyntaxHighlighting;
                      var ruleSet = syntaxHighlighting.MainRuleSet;
@@ -866,7 +866,7 @@ namespace VASnippetEditor
                         }
                      }
 
-                     if (language == Snippet.Language.CPlusPlus)
+                     if (language == Snippet.Language.Cpp)
                      {
                         var newDirectives = new HighlightingRule();
                         newDirectives.Color = oldPreprocessorDirectives.StartColor;
@@ -956,7 +956,10 @@ namespace VASnippetEditor
                   m_editor.TextArea.TextView.LineTransformers.Add(m_colorizer);
             }
             if (m_hl_render != null)
+            {
+               m_editor.TextArea.TextView.BackgroundRenderers.Remove(m_hl_render);
                m_editor.TextArea.TextView.BackgroundRenderers.Add(m_hl_render);
+            }
          }
       }
 

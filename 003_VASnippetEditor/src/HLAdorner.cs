@@ -30,6 +30,7 @@ namespace VASnippetEditor
 
         public List<Range> Ranges { get; set; }
         public TextBox Textbox { get; set; }
+        public Brush Brush { get; set; }
 
         public bool AddToLayer(AdornerLayer layer = null)
         {
@@ -99,7 +100,7 @@ namespace VASnippetEditor
         {
             base.OnRender(drawingContext);
 
-            if (Ranges == null || Textbox == null) return;
+            if (Ranges == null || Textbox == null || Brush == null) return;
 
             if (Ranges.Count > 0)
             {
@@ -178,7 +179,7 @@ namespace VASnippetEditor
 
                 }
                 drawingContext.PushOpacity(0.2);
-                drawingContext.DrawGeometry(Brushes.Yellow, null, geometry);
+                drawingContext.DrawGeometry(Brush, null, geometry);
             }
         }
     }

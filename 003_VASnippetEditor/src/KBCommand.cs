@@ -306,15 +306,21 @@ namespace VASnippetEditor
         }
     }
 
-    public class FuncCommand : ICommand
+    public class RelayCommand : ICommand
     {
         System.Func<bool> m_can_exec;
         System.Action m_action;
 
-        public FuncCommand(Func<bool> can_exec, Action action)
+        public RelayCommand(Action action, Func<bool> can_exec)
         {
             m_can_exec = can_exec;
             m_action = action;
+        }
+
+        public void Cleanup()
+        {
+            m_can_exec = null;
+            m_action = null;
         }
 
         #region ICommand Members

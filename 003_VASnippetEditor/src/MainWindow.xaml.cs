@@ -184,11 +184,13 @@ namespace VASnippetEditor
 			snippMan.AddFilter(new SF_AllByTitle());
 			snippMan.AddFilter(new SF_AllByShortcut());
 			snippMan.AddFilter(new SF_WithSelected());
+			snippMan.AddFilter(new SF_WithClipboard());
 			snippMan.AddFilter(new SF_WithTitleOnly());
 			snippMan.AddFilter(new SF_SuggestionsForType());
 			snippMan.AddFilter(new SF_Refactoring());
 			snippMan.AddFilter(new SF_Required());
 			snippMan.AddFilter(new SF_Searching());
+			snippMan.AddFilter(new SF_Query());
 
 			kbMan.AddFunc("tools", () =>
 			{

@@ -61,7 +61,7 @@ namespace VASnippetEditor
                     }
                 }
                 Placeholder ph = new Placeholder();
-                ph.isUserKW = (false == ReservedString.IsReservedString(mm.Value));
+                ph.isUserKW = ("$$" != mm.Value && false == ReservedString.IsReservedString(mm.Value));
                 if (subItems && ph.isUserKW)
                 {
                     Group gr = mm.Groups[2];

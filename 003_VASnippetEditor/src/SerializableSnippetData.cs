@@ -38,7 +38,7 @@ namespace VASnippetEditor
         {            
             Language = prepare_str(snippet.LanguageName);
             Title = prepare_str(snippet.FullTitle);
-            Shortcut = prepare_str(snippet.Shortcut);
+            Shortcut = prepare_str(snippet.FullShortcut);
             Description = prepare_str(snippet.Description);
             Code = prepare_str(snippet.Code);
         }

@@ -312,7 +312,7 @@ namespace VASnippetEditor
         internal Snippet(SnippetsManager parent,
             Language language = Language.Cpp,
             TypeMask typeMask = TypeMask.Empty)
-            : this(null)
+            : this((Snippet)null)
         {
             this.m_parent = parent;
 
@@ -362,7 +362,7 @@ namespace VASnippetEditor
         { }
 
         internal Snippet(SnippetsManager parent, string language, string full_title, string full_shortcut, string description, string code)
-            : this(null)
+            : this((Snippet)null)
         {
             this.m_language_id = LanguageByName(language);
             this.m_parent = parent;

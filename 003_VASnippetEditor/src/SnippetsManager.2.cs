@@ -204,7 +204,7 @@ namespace VASnippetEditor
 			if (index != -1 && (int)this.SnippetScope != index)
 			{
 				this.SnippetScope = (Snippet.Scope)index;
-				ApplyCurrentSettings(asynch: true);
+				ApplyCurrentSettings(force: true);
 			}
 		}
 

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using VAC.Parsing;
 using ICSharpCode.AvalonEdit;
 using System.Windows.Controls;
 using System.ComponentModel;
 using System.Windows.Media;
 using System.Windows.Input;
-using WPFControls;
 #if !NO_XML
 using System.Xml.Schema;
 using System.Xml.Linq;
@@ -293,7 +291,7 @@ namespace VASnippetEditor
                                 }
                             }
                             break;
-                        case SF_Searching.SetFilterResult.Changed:
+                        case SF_Searching.SetFilterResult.OK:
                             {
                                 ApplyCurrentSettings(true);
                             }

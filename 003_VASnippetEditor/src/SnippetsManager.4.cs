@@ -6,7 +6,6 @@ using System.Windows.Input;
 using System.Windows.Automation;
 using System.Windows.Threading;
 using System.Windows.Media.Effects;
-using WPFToolbox;
 using System.Runtime.CompilerServices;
 using System.ComponentModel;
 
@@ -713,7 +712,7 @@ namespace VASnippetEditor
 					var mask = ReservedStringGroup.TypeMask.Any;
 					if (!this.Current.IsCreateFromUsage)
 					{
-						mask &= ~ReservedStringGroup.TypeMask.CreateFromUsage;
+						mask &= ~ReservedStringGroup.TypeMask.Refactor_FromUsage;
 					}
 					return mask;
 				}

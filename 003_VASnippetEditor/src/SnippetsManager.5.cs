@@ -300,7 +300,7 @@ namespace VASnippetEditor
             m_btn_user_input.IsEnabled = false;
             if (Current != null)
             {
-                Current.IsUserInputAsync(this.m_window.Dispatcher, (user_input) => { if (!user_input)m_btn_user_input.IsEnabled = true; });
+                Current.IsUserInputAsync(this.m_window.Dispatcher, (user_input) => { if (user_input)m_btn_user_input.IsEnabled = true; });
             }
             m_btn_code_redo.IsEnabled = m_code_src.CanRedo && ContainsFocus(m_code_src);
             m_btn_code_undo.IsEnabled = m_code_src.CanUndo && ContainsFocus(m_code_src);

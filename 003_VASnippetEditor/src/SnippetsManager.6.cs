@@ -33,8 +33,6 @@ using System.Windows.Media.Effects;
 //for syntax highlighting
 using System.Windows.Media.TextFormatting;
 
-using WPF_Mockup;
-
 using System.Windows.Documents.Serialization;
 
 namespace VASnippetEditor

@@ -128,7 +128,7 @@ namespace VASnippetEditor
 		{
 			m_after_cleanup = true;
 
-			ForEachSnippet(snippet => snippet.Cleanup());
+			ForEachSnippet(CleanupSnippet);
 
 			if (m_filters != null)
 			{
@@ -491,7 +491,7 @@ namespace VASnippetEditor
 					int index_of_newline = code.IndexOf('\n', pos);
 					if (-1 == index_of_newline)
 					{
-						template_line = code;
+						template_line = code.Substring(pos);
 						pos = code.Length;
 					}
 					else
@@ -602,7 +602,7 @@ namespace VASnippetEditor
 
 					if (!past_first_colon)
 					{
-						if (entry == "" && code_data.Length == 0)
+						if (entry == "" && title == "" && code_data.Length == 0)
 							continue;
 
 						if (skip_lines == 0)

@@ -1,0 +1,17 @@
+/*
+ * Starts the snippet editor on its own: the main window over the Autotext folder in the user's
+ * application data, shown modally.
+ */
+using System;
+
+namespace VASnippetEditor
+{
+    static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            new MainWindow().ShowDialog();
+        }
+    }
+}
