@@ -384,9 +384,9 @@ namespace VASnippetEditor
         string lc_name = name.ToLower();
         switch (lc_name)
         {
-          case "any":  obj = new Expression.ArrayType(Expression.ArrayMembers.Any,  m_snipp.Title, m_snipp.Shortcut, m_snipp.Description, m_snipp.Code); return true;
-          case "none": obj = new Expression.ArrayType(Expression.ArrayMembers.None, m_snipp.Title, m_snipp.Shortcut, m_snipp.Description, m_snipp.Code); return true;
-          case "each": obj = new Expression.ArrayType(Expression.ArrayMembers.Each, m_snipp.Title, m_snipp.Shortcut, m_snipp.Description, m_snipp.Code); return true;
+          case "any":  obj = new ExprParser.Expression.ArrayType(ExprParser.Expression.ArrayMembers.any,  m_snipp.Title, m_snipp.Shortcut, m_snipp.Description, m_snipp.Code); return true;
+          case "none": obj = new ExprParser.Expression.ArrayType(ExprParser.Expression.ArrayMembers.none, m_snipp.Title, m_snipp.Shortcut, m_snipp.Description, m_snipp.Code); return true;
+          case "each": obj = new ExprParser.Expression.ArrayType(ExprParser.Expression.ArrayMembers.each, m_snipp.Title, m_snipp.Shortcut, m_snipp.Description, m_snipp.Code); return true;
           case "computedtitle": obj = m_snipp.TitleStringNumbered; return true;
         }
         System.Reflection.PropertyInfo pi = m_snipp.GetType().GetProperty(name, 
@@ -432,7 +432,7 @@ namespace VASnippetEditor
           object obj = m_exp.Evaluate();
           if (sb.Length > 0)
             m_last_error = sb.ToString();
-          return Expression.CastToBool(obj);
+          return ExprParser.Expression.CastToBool(obj);
         }
       }
       finally

@@ -19,7 +19,7 @@ namespace ExprParser
 		private static readonly string p0 = @"(?:""""|""[^""\\]*(?:\\.[^""\\]*)*"")";
 		private static readonly string p1 = @"(?:''|'[^'\\]*(?:\\.[^'\\]*)*')";
 		private static readonly string p2 = @"(?:!?_\w+|!?[\w-[0-9_]]\w*)";
-		private static readonly string p3 = @"(?:\!\=|\=\=|\|\||\&\&)";
+		private static readonly string p3 = @"(?:\!\=|\=\=|\<\=|\>\=|\<\>|\|\||\&\&)";
 		private static readonly string p4 = @"(?:[\|\&\-\+\*\/\%\!\(\)])";
 		private static readonly string p5 = @"(?:\d+(?:\.\d+)?)";
 		private static readonly string p6 = @"(?:\S)";
@@ -29,13 +29,24 @@ namespace ExprParser
 			RegexOptions.Compiled
 		);
 		private static Regex m_case_regex = new Regex(@"(?<=(\W|^\W*))\bCASE\b\s.*\s\bEND\b(?=(\W|\W*$))", RegexOptions.IgnoreCase | RegexOptions.Compiled);
-		private static Regex m_case_regex_replace_case = new Regex(@"^\bCASE\b\s", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+		private static Regex m_case_regex_replace_case = new Regex(@"^\bCASE\b\s+(WHEN\s)?", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 		private static Regex m_case_regex_replace_end = new Regex(@"\s\bEND\b$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 		private static Regex m_case_regex_replace_else = new Regex(@"\s\b(WHEN|THEN|ELSE)\b\s", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
 		private class EvalException : Exception
 		{
 			public EvalException(string format, params object[] args) : base(string.Format(format, args)) { }
+		}
+
+		private class WrongUseOfIdentifierException : EvalException
+		{
+			public WrongUseOfIdentifierException(string identifier) : base("Wrong use of identifier {0}", identifier) { }
+		}
+
+		public class Var
+		{
+			public string Name;
+			public object Value;
 		}
 
 		private interface IEvaluable
@@ -811,7 +822,7 @@ namespace ExprParser
 		}
 
 		private static string[] str_ops0 = new string[] { @"or", "and" };
-		private static string[] str_ops1 = new string[] { @"like", "regex", "iregex", "contains", "icontains", "within", "iwithin" , "equals","iequals", "greater","igreater","smaller","ismaller" };
+		private static string[] str_ops1 = new string[] { @"like", "regex", "iregex", "contains", "icontains", "within", "iwithin" , "equals","iequals", "greater","igreater","smaller","ismaller", "differs", "idiffers", "starts", "istarts", "ends", "iends", "vblike" };
 		private string[][] str_ops_arrs;
 
 		// Arithmetic and other operators, by precedence level
@@ -889,7 +900,7 @@ namespace ExprParser
 				{"§iends(2)" , a => IsMatch(a[0], a[1],(inp,part)=> inp.EndsWith(part,StringComparison.CurrentCultureIgnoreCase)) },
 				{"§within(2)" , a => Contains(a,case_sensitive:true,invert:true) },
 				{"§iwithin(2)" , a => Contains(a,case_sensitive:false,invert:true) },
-				{"§case(*)" , a =>{ int i; if(a.Count%2==0){ var val=a[0]; for(i=1;i+1<a.Count;i+=2){ if(Object.Equals( val, a[i])) return a[i+1];} if(i<a.Count) return a[i]; } else{ for(i=0;i+1<a.Count;i+=2){ if( CastToBool(a[i])) return a[i+1]; } if(i<a.Count) return a[i]; } return null; }},
+				{"case(*)" , a =>{ int i; if(a.Count%2==0){ var val=a[0]; for(i=1;i+1<a.Count;i+=2){ if(Object.Equals( val, a[i])) return a[i+1];} if(i<a.Count) return a[i]; } else{ for(i=0;i+1<a.Count;i+=2){ if( CastToBool(a[i])) return a[i+1]; } if(i<a.Count) return a[i]; } return null; }},
 
 				{"list(*)" , a => new ArrayType() { args = a, members = ArrayMembers.array}},
 				{"each(*)" , a => new ArrayType() { args = a, members = ArrayMembers.each}},
@@ -930,6 +941,7 @@ namespace ExprParser
 					ops0,
 					ops1,
 					ops2,
+					ops3,
 				};
 				ops_arrs = arrs;
 			}
@@ -938,7 +950,7 @@ namespace ExprParser
 			{
 				var res = m.Value;
 
-				res = m_case_regex_replace_case.Replace(res, "§case(");
+				res = m_case_regex_replace_case.Replace(res, "case(");
 				res = m_case_regex_replace_else.Replace(res, ",");
 				res = m_case_regex_replace_end.Replace(res, ")");
 
@@ -1096,6 +1108,9 @@ namespace ExprParser
 				case Token.TType.NestedExpression:
 					return ResolveNestedExpr();
 
+				case Token.TType.Operator when txt == "-" || txt == "!":
+					MoveNext(); return Eval(txt, Factor(CurrToken));
+
 				default:
 					OnError("name, number or (...) expected");
 					return null;
@@ -1161,9 +1176,7 @@ namespace ExprParser
 		private object ResolveNestedExpr() {
 			if (CurrText != "(") OnError("'(' expected");
 			if (MoveNext() == false) OnError("unexpected EOF");
-			bool b = CurrText == "-" && MoveNext();
 			object c = Expr();
-			if (b) c = -Convert.ToDouble(c);
 			if (CurrText != ")") OnError("')' expected");
 			MoveNext();
 			return c;

@@ -1,4 +1,4 @@
-using ExprParser.Expression;
+using static ExprParser.Expression;
 
 namespace ExprParser
 {
