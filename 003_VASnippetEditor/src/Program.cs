@@ -4,6 +4,8 @@
  */
 using System;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace VASnippetEditor
 {
     static class Program
