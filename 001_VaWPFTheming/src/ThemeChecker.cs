@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Windows;
+using VASnippetEditor;
 using Microsoft.VisualStudio.PlatformUI;
 using System.Diagnostics;
 using System.Reflection;
@@ -50,6 +51,9 @@ namespace VaWPFTheming
 
             try
             {
+                CheckProperties(typeof(EnvironmentColors), sb);
+                CheckProperties(typeof(HeaderColors), sb);
+                CheckProperties(typeof(TreeViewColors), sb);
             }
             finally
             {

@@ -5,7 +5,7 @@ using System.Windows.Interop;
 using System.Drawing.Drawing2D;
 using System.Security.Permissions;
 
-namespace VASnippetEditor.WindowGlow
+namespace VaWPFTheming.WindowGlow
 {
     [PermissionSet(SecurityAction.Demand, Name="FullTrust")]
     internal class GlowForm : Form
@@ -391,8 +391,9 @@ namespace VASnippetEditor.WindowGlow
             float[] colorPositions = new float[colorBlend.Colors.Length];
             colorPositions[0] = 0.0f;
             colorPositions[1] = border + float.Epsilon;
-            colorPositions[2] = colorPositions[1] + float.Epsilon;
-            float segmentSize = (1f - colorPositions[2]) / (colorPositions.Length - 1);
+            if (colorPositions.Length > 2) // two opaque colours: positions 0 and 1 only
+                colorPositions[2] = colorPositions[1] + float.Epsilon;
+            float segmentSize = (1f - colorPositions[Math.Min(2, colorPositions.Length - 1)]) / (colorPositions.Length - 1);
             for (int i = 3; i < colorPositions.Length - 1; i++)
             {
                 colorPositions[i] = segmentSize + colorPositions[i - 1];

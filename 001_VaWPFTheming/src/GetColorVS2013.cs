@@ -10,9 +10,9 @@ using Microsoft.VisualStudio.Shell.Interop;
 using System.Windows;
 
 
-namespace DradaVia.VaDebuggerTools
+namespace VaWPFTheming
 {
-    class GetColorVS2013<T>
+    public class GetColorVS2013<T>
     {
         /// <summary>
         /// Registered lazily on first failure so no resource is written until an error occurs.

@@ -6,11 +6,11 @@ using System.Windows;
 
 namespace VASnippetEditor
 {
-    class MessageCenter
+    public class MessageCenter
     {
-        internal static Window Parent { get; set; }
-        internal static bool IsMessageBoxOpen { get; private set; }
-        internal static MessageBoxResult ShowQuestion(string message, MessageBoxButton buttons = MessageBoxButton.OKCancel)
+        public static Window Parent { get; set; }
+        public static bool IsMessageBoxOpen { get; private set; }
+        public static MessageBoxResult ShowQuestion(string message, MessageBoxButton buttons = MessageBoxButton.OKCancel)
         {
             if (IsMessageBoxOpen) return MessageBoxResult.None;
             MessageBoxResult result;
@@ -28,7 +28,7 @@ namespace VASnippetEditor
             }
             return result;
         }
-        internal static MessageBoxResult ShowWarning(string message, MessageBoxButton buttons = MessageBoxButton.OK)
+        public static MessageBoxResult ShowWarning(string message, MessageBoxButton buttons = MessageBoxButton.OK)
         {
             if (IsMessageBoxOpen) return MessageBoxResult.None;
             MessageBoxResult result;
@@ -46,7 +46,7 @@ namespace VASnippetEditor
             }
             return result;
         }
-        internal static MessageBoxResult ShowInfo(string message, MessageBoxButton buttons = MessageBoxButton.OK)
+        public static MessageBoxResult ShowInfo(string message, MessageBoxButton buttons = MessageBoxButton.OK)
         {
             if (IsMessageBoxOpen) return MessageBoxResult.None;
             MessageBoxResult result;
@@ -64,7 +64,7 @@ namespace VASnippetEditor
             }
             return result;
         }
-        internal static MessageBoxResult ShowError(string message, MessageBoxButton buttons = MessageBoxButton.OK)
+        public static MessageBoxResult ShowError(string message, MessageBoxButton buttons = MessageBoxButton.OK)
         {
             if (IsMessageBoxOpen) return MessageBoxResult.None;
             MessageBoxResult result;
@@ -82,7 +82,11 @@ namespace VASnippetEditor
             }
             return result;
         }
-        internal static void ShowException(Exception ex)
+        public static MessageBoxResult ShowInternalError(string message, MessageBoxButton buttons = MessageBoxButton.OK)
+        {
+            return ShowError("Internal error:" + Environment.NewLine + message, buttons);
+        }
+        public static void ShowException(Exception ex)
         {
             if (IsMessageBoxOpen) return;
             try

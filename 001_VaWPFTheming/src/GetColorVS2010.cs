@@ -9,9 +9,9 @@ using System.Windows;
 using System.Windows.Media;
 
 
-namespace DradaVia.VaDebuggerTools
+namespace VaWPFTheming
 {
-    class GetColorVS2010<T>
+    public class GetColorVS2010<T>
     {
         /// <summary>
         /// Returns a resource key, not a colour; each name is looked up only once, then served from
@@ -45,7 +45,7 @@ namespace DradaVia.VaDebuggerTools
             {
                 // If the shell call fails, ncolor stays 0 and the colour is registered as opaque
                 // black.
-                VaDebuggerToolsPackage.me.UIShell2.GetVSSysColorEx(index, out ncolor);
+                ((IVsUIShell2)Microsoft.VisualStudio.Shell.ServiceProvider.GlobalProvider.GetService(typeof(SVsUIShell))).GetVSSysColorEx(index, out ncolor);
             }
             catch (Exception)
             {
@@ -62,7 +62,7 @@ namespace DradaVia.VaDebuggerTools
         /// Overwrites any existing resource with the same key and returns the key for use as a
         /// resource reference.
         /// </summary>
-        internal static object RegisterColor(string name, byte r, byte g, byte b, byte a = 255)
+        public static object RegisterColor(string name, byte r, byte g, byte b, byte a = 255)
         {
             Application.Current.Resources[name] = Color.FromArgb(a, r, g, b);
             return name;
