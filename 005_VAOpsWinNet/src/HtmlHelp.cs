@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace VAOpsWinNet
 {
     // Shows the help of a page's items: on hover, once the mouse has rested on an item's control
-    // for the page's HtmlTipHoverTime, and when an item's control receives the input focus
+    // for the page's HtmlTipHoverTime
 
     public class HtmlHelp
     {
@@ -28,7 +28,6 @@ namespace VAOpsWinNet
             item.Control.MouseEnter += OnMouseMove;
             item.Control.MouseMove += OnMouseMove;
             item.Control.MouseLeave += OnMouseLeave;
-            item.Control.Enter += OnEnter;
         }
 
         ///<summary>
@@ -43,7 +42,6 @@ namespace VAOpsWinNet
                 item.Control.MouseEnter -= OnMouseMove;
                 item.Control.MouseMove -= OnMouseMove;
                 item.Control.MouseLeave -= OnMouseLeave;
-                item.Control.Enter -= OnEnter;
             }
             m_items.Clear();
             m_hover_item = null;
@@ -84,15 +82,6 @@ namespace VAOpsWinNet
             if (m_hover_item != null && m_page.ShowHelpOnHover && m_page.IsActive && !m_page.IsMouseCaptured() && !m_page.IsMouseOverBrowser)
             {
                 m_page.OnHtmlTipInternal(m_hover_item.Control, m_hover_item.FileName, true);
-            }
-        }
-
-        private void OnEnter(object sender, EventArgs e)
-        {
-            HtmlHelpItem item = ItemOf(sender);
-            if (item != null && m_page.IsActive)
-            {
-                m_page.OnHtmlTipInternal(item.Control, item.FileName, false);
             }
         }
     }
