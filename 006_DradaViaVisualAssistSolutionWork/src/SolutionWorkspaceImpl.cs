@@ -225,20 +225,20 @@ namespace DradaVia.VisualAssist.SolutionWorkspace
             // Shutdown, so listing can start while indexing is still under way.
             switch (indexSvc.State)
             {
-                case IndexWorkspaceState.Initializing:
+                case IndexWorkspaceState.None: // Initializing
                     // We haven't started indexing or ran into an error in initializaion
                     workspaceIsReady = false;
                     break;
-                case IndexWorkspaceState.Batching:
+                case IndexWorkspaceState.FileSystem: // Batching
                     break;
-                case IndexWorkspaceState.Indexing:
+                case IndexWorkspaceState.FileScanning: // Indexing
                     break;
-                case IndexWorkspaceState.QuickInfoOnly:
+                case IndexWorkspaceState.Failed: // QuickInfoOnly
                     // Preliminary results only, but usable
                     break;
-                case IndexWorkspaceState.Ready:
+                case IndexWorkspaceState.Completed: // Ready
                     break;
-                case IndexWorkspaceState.Shutdown:
+                case IndexWorkspaceState.Cancelled: // Shutdown
                     break;
             }
 
@@ -308,14 +308,14 @@ namespace DradaVia.VisualAssist.SolutionWorkspace
                 // host. Busy states and any unknown value are dropped.
                 switch (projectedIndexSvc.State)
                 {
-                    case IndexWorkspaceState.Initializing:
-                    case IndexWorkspaceState.Batching:
-                    case IndexWorkspaceState.Indexing:
+                    case IndexWorkspaceState.None: // Initializing
+                    case IndexWorkspaceState.FileSystem: // Batching
+                    case IndexWorkspaceState.FileScanning: // Indexing
                         return;
 
-                    case IndexWorkspaceState.QuickInfoOnly:
-                    case IndexWorkspaceState.Ready:
-                    case IndexWorkspaceState.Shutdown:
+                    case IndexWorkspaceState.Failed: // QuickInfoOnly
+                    case IndexWorkspaceState.Completed: // Ready
+                    case IndexWorkspaceState.Cancelled: // Shutdown
                         break;
 
                     default:
