@@ -15,6 +15,7 @@ using ICSharpCode.AvalonEdit.Folding;
 using System.Text;
 using System.ComponentModel;
 using System.Xml.XPath;
+using VaWPFTheming;
 
 namespace VASnippetEditor
 {

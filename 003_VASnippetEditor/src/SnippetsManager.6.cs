@@ -34,6 +34,7 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.TextFormatting;
 
 using System.Windows.Documents.Serialization;
+using VaWPFTheming;
 
 namespace VASnippetEditor
 {

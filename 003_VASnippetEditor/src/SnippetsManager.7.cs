@@ -12,6 +12,7 @@ using System.Windows.Automation;
 
 using Microsoft.VisualBasic;
 using System.Windows.Markup;
+using VaWPFTheming;
 
 
 

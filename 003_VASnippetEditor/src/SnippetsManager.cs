@@ -14,6 +14,7 @@ using System.Security.Permissions;
 using ICSharpCode.AvalonEdit;
 using ICSharpCode.AvalonEdit.Document;
 using System.Reflection;
+using VaWPFTheming;
 
 
 namespace VASnippetEditor

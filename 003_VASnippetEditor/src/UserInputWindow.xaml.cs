@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Interop;
 using ICSharpCode.AvalonEdit;
+using VaWPFTheming;
 
 namespace VASnippetEditor
 {

@@ -13,6 +13,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Input;
 using System.Windows.Data;
+using VaWPFTheming;
 
 namespace VASnippetEditor
 {

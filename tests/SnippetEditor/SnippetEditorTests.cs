@@ -30,9 +30,10 @@ namespace Tests.SnippetEditor
                 str += b.Length;
                 return (int)mem + str - b.Length;
             };
+            var types = rows.Select(r => r.type).Distinct().ToDictionary(t => t, put); // one string per type, as in the product
             for (int i = 0; i < rows.Length; i++)
             {
-                var rs = new VA_RS_Struct { lpStrType = put(rows[i].type), lpStrSubType = put(""), ModifiersCase = rows[i].mcase,
+                var rs = new VA_RS_Struct { lpStrType = types[rows[i].type], lpStrSubType = put(""), ModifiersCase = rows[i].mcase,
                     lpStrModifiers = put(rows[i].mods), lpStrKeyWord = put(rows[i].kw), lpStrDescription = put(rows[i].dscr) };
                 Marshal.StructureToPtr(rs, mem + i * size, false);
             }
