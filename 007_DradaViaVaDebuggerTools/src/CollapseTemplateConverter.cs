@@ -24,14 +24,14 @@ namespace DradaVia.VaDebuggerTools
         {
             try
             {
-                // CollapseTemplates edits the string in place through ref, so the local copy is
+                // replace_template_args edits the string in place through ref, so the local copy is
                 // the value that gets returned.
                 string type = (string)values[0];
                 bool collapse = (bool)values[1];
 
                 // collapse templates to keep message short and sweet
                 if (collapse)
-                    VaDebuggerToolsPackage.SkipEntry.CollapseTemplates(ref type, "...");
+                    VaDebuggerToolsPackage.SkipEntry.replace_template_args(ref type, "...");
 
                 return type;
             }

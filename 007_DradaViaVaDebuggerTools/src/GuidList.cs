@@ -15,6 +15,6 @@ namespace DradaVia.VaDebuggerTools
         /// <summary>
         /// Parsed once from the string constant so both forms always agree.
         /// </summary>
-        public static readonly Guid guidDebuggerToolsCmdSet = new Guid(guidDebuggerToolsCmdSetString);
+        public static readonly Guid guidDebugToolsCmdSet = new Guid(guidDebuggerToolsCmdSetString);
     };
 }

@@ -51,7 +51,7 @@ namespace DradaVia.VaDebuggerTools
 
                 if (listView == null)
                 {
-                    listView = Utils.FindChild<ListView>(value as DependencyObject, targetname);
+                    listView = Utilities.FindChild<ListView>(value as DependencyObject, targetname);
                     if (listView != null)
                         cache = Tuple.Create<object, string, WeakReference>(value, targetname, new WeakReference(listView));
                 }

@@ -33,8 +33,6 @@ using System.Windows.Data;
 using System.Xml;
 using VaManagedComLib;
 using VaWPFTheming;
-using DradaVia.VaDebuggerTools.Controls;
-using DradaVia.VaDebuggerTools.Converters;
 using DradaVia.VaDebuggerTools.SpotTheSymbol;
 using DradaVia.VaDebuggerTools.SpotTheSymbol.Controls;
 using DradaVia.VaDebuggerTools.SymbolsExplorer;
@@ -810,7 +808,7 @@ namespace DradaVia.VaDebuggerTools
                 // language, module, debug-info and stale-code flags, line and offset in the name,
                 // and the frame object itself. The radix argument is 0. Any failing HRESULT ends
                 // processing with false.
-                int ret = pThread.EnumFrameInfo((uint)
+                int ret = pThread.EnumFrameInfo(
                    (enum_FRAMEINFO_FLAGS.FIF_FUNCNAME |
                     enum_FRAMEINFO_FLAGS.FIF_RETURNTYPE |
                     enum_FRAMEINFO_FLAGS.FIF_ARGS |
@@ -920,7 +918,7 @@ namespace DradaVia.VaDebuggerTools
                             string pbstrName;
                             // GN_FILENAME asks for the document's full file name. A null name
                             // leaves the "-" placeholder and the empty relative path in place.
-                            pCxt.GetName((uint)enum_GETNAME_TYPE.GN_FILENAME, out pbstrName);
+                            pCxt.GetName(enum_GETNAME_TYPE.GN_FILENAME, out pbstrName);
                             if (pbstrName != null)
                             {
                                 asig.filename = pbstrName;
@@ -1525,7 +1523,7 @@ namespace DradaVia.VaDebuggerTools
             me.ContextMenu.Placement = PlacementMode.Bottom;
             me.ContextMenu.IsOpen = true;
 
-            ItemsPresenter ip = Utilities.GetVisualChildCollection<ItemsPresenter>(me.ContextMenu, null);
+            ItemsPresenter ip = Utilities.FindChild<ItemsPresenter>(me.ContextMenu, null);
             if (ip != null)
             {
                 Grid g = ip.Parent as Grid;
@@ -3354,8 +3352,8 @@ namespace DradaVia.VaDebuggerTools
                     if (filename == null || filename.Length == 0)
                         return "";
                     if (line_number == 0)
-                        return CollapseFilenameConverter.Collapse(filename);
-                    return CollapseFilenameConverter.Collapse(filename) + " (" + line_number.ToString() + ")";
+                        return CollapseFilenameConverter.CollapseFilename(filename);
+                    return CollapseFilenameConverter.CollapseFilename(filename) + " (" + line_number.ToString() + ")";
                 }
             }
 

@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.InteropServices;
+using Microsoft.VisualStudio.Shell;
+
+namespace DradaVia.VaDebuggerTools.SymbolsExplorer
+{
+    [Guid("804033c5-6fa6-44f5-ba11-8258cf935d2b")]
+    public class SymbolsExplorerToolWindow : ToolWindowPane
+    {
+        public SymbolsExplorerToolWindow()
+            : base(null)
+        {
+            this.Caption = Resources.SymbolsExplorerTitle;
+            this.BitmapResourceID = 301;
+            this.BitmapIndex = 1;
+        }
+    }
+}
