@@ -1068,23 +1068,26 @@ namespace DradaVia.VaDebuggerTools
         /// </summary>
         public void initStepFilterControl()
         {
-            stepFilterControl.on_history_changed(StepFilterControlHistoryChanged);
-            stepFilterControl.on_skips_changed(StepFilterControlSkipsChanged);
-            stepFilterControl.on_enable_skip_clicked(StepFilterControlEnable);
-            stepFilterControl.on_disable_skip_clicked(StepFilterControlDisable);
-            stepFilterControl.on_skip_edited(StepFilterControlSkipEdited);
-            stepFilterControl.on_history_edited(StepFilterControlHistoryEdited);
-            stepFilterControl.on_skip_option_changed(StepFilterControlSkipOptionChanged);
-            stepFilterControl.on_setting_changed(StepFilterControlSettingChanged);
-            stepFilterControl.on_show_default_skips(StepFilterControlDefaults);
-            stepFilterControl.on_delete_skip_clicked(StepFilterControlDelete);
-            stepFilterControl.on_delete_selected_clicked(StepFilterControlDeleteSelected);
-            stepFilterControl.on_clear_step_history_button_clicked(StepFilterControlClear);
-            stepFilterControl.on_history_item_double_clicked(StepFilterControlDoubleClick);
-            stepFilterControl.on_toggle_selected_clicked(StepFilterControlToggleSelected);
-            stepFilterControl.on_add_skip_clicked(StepFilterControlAdd);
-            stepFilterControl.on_report_bug_clicked((sender, e) => System.Diagnostics.Process.Start("http://www.telvovan.com/support/tooltip.asp?option=dbgStepFilter"));
-            stepFilterControl.on_skip_flags_toggled(StepFilterControlToggleFlags);
+            stepFilterControl.IsGlobal_history += StepFilterControlHistoryChanged;
+            stepFilterControl.AllTemplatesChanged_history += StepFilterControlHistoryChanged;
+            stepFilterControl.SkipEnabledChanged_skips += StepFilterControlSkipsChanged;
+            stepFilterControl.SkipEnabledChanged_history += (sender, e) => { if (((ToggleButton)sender).IsChecked == true) StepFilterControlEnable(sender, e); };
+            stepFilterControl.SkipEnabledChanged_history += (sender, e) => { if (((ToggleButton)sender).IsChecked != true) StepFilterControlDisable(sender, e); };
+            stepFilterControl.DescriptionTextChanged_skips += StepFilterControlSkipEdited;
+            stepFilterControl.DescriptionTextChanged_history += StepFilterControlHistoryEdited;
+            stepFilterControl.IsGlobal_skips += StepFilterControlSkipOptionChanged;
+            stepFilterControl.AllTemplatesChanged_skips += StepFilterControlSkipOptionChanged;
+            stepFilterControl.ShowAllClick += StepFilterControlSettingChanged;
+            stepFilterControl.ShowDefaultSkipsClick += StepFilterControlDefaults;
+            stepFilterControl.DeleteSkipClick += StepFilterControlDelete;
+            stepFilterControl.DeleteSkipsClick += StepFilterControlDeleteSelected;
+            stepFilterControl.ClearHistoryClick += StepFilterControlClear;
+            stepFilterControl.ListViewItemDoubleClick += StepFilterControlDoubleClick;
+            stepFilterControl.ListViewItemToggleEnable += StepFilterControlToggleSelected;
+            // the Settings buttons open their menus below them
+            stepFilterControl.SettingsPopupClick += StepFilterControlAdd;
+            stepFilterControl.OnlineHelpClick += (sender, e) => System.Diagnostics.Process.Start("http://www.telvovan.com/support/tooltip.asp?option=dbgStepFilter");
+            stepFilterControl.SkipFlagsToggled += StepFilterControlToggleFlags;
 
             refreshStepFilterControl();
         }
@@ -1111,12 +1114,12 @@ namespace DradaVia.VaDebuggerTools
             BindingOperations.GetBindingExpression(stepFilterControl.skips_panel, UIElement.VisibilityProperty).UpdateTarget();
             BindingOperations.GetBindingExpression(stepFilterControl.all_templates_menu_item, MenuItem.IsCheckedProperty).UpdateTarget();
             BindingOperations.GetBindingExpression(stepFilterControl.split_layout_menu_item, MenuItem.IsCheckedProperty).UpdateTarget();
-            BindingOperations.GetBindingExpression(stepFilterControl.show_default_skips_menu_item, MenuItem.IsCheckedProperty).UpdateTarget();
-            BindingOperations.GetBindingExpression(stepFilterControl.only_step_into_button, ToggleButton.IsCheckedProperty).UpdateTarget();
+            BindingOperations.GetBindingExpression(stepFilterControl.show_default_skips_menu_item, ToggleButton.IsCheckedProperty).UpdateTarget();
+            BindingOperations.GetBindingExpression(stepFilterControl.only_step_into_button, MenuItem.IsCheckedProperty).UpdateTarget();
             stepFilterControl.update_lazily_loaded_checkboxes();
             stepFilterControl.update_lazily_loaded_rows_and_columns();
             stepFilterControl.set_solution_loaded(solution_loaded);
-            stepFilterControl.refresh_views();
+            stepFilterControl.ApplySort();
         }
 
         #endregion UserControl Setup
@@ -1771,7 +1774,29 @@ namespace DradaVia.VaDebuggerTools
         protected override void Initialize()
         {
             base.Initialize();
+            me = this;
+
+            // set up in the reverse of the order Dispose undoes it
+            solution_manager = GetService(typeof(SVsSolution)) as IVsSolution2;
+            solution_events = new SolutionEventsListener(this);
+            if (solution_manager != null)
+                solution_manager.AdviseSolutionEvents(solution_events, out solution_listen_cookie);
+
+            serviceDebugger = GetService(typeof(SVsShellDebugger)) as IVsDebugger;
+            debugger_events = new DebuggerEventsListener(this);
+            DE_callback = new DebugEventCallback(this);
+            if (serviceDebugger != null)
+            {
+                serviceDebugger.AdviseDebuggerEvents(debugger_events, out debuggercookie);
+                serviceDebugger.AdviseDebugEventCallback(DE_callback);
+            }
+
             do_other_initialization();
+
+            // The service's first creation looks for an open solution and loads its rules; then the
+            // rules without one, and the settings, are read back and pushed.
+            get_va(true);
+            loadStepFilterState(false, true, true);
         }
         #endregion menu glue
 
@@ -1826,6 +1851,31 @@ namespace DradaVia.VaDebuggerTools
             }
 
             E2ManageDebugMenuItem();
+        }
+
+        /// <summary>
+        /// Takes the DTE and its events and records the step commands of the Debug menu before
+        /// they run; Dispose unsubscribes them through order_of_operations.
+        /// </summary>
+        private void E2ManageDebugMenuItem()
+        {
+            dte = GetService(typeof(SDTE)) as DTE;
+            if (dte == null)
+                return;
+            events = dte.Events;
+            foreach (var step in new[]
+            {
+                new { command = "Debug.StepInto", handler = (_dispCommandEvents_BeforeExecuteEventHandler)menu_step_into_preexecute },
+                new { command = "Debug.StepOver", handler = (_dispCommandEvents_BeforeExecuteEventHandler)menu_step_over_preexecute },
+                new { command = "Debug.StepOut", handler = (_dispCommandEvents_BeforeExecuteEventHandler)menu_step_out_preexecute },
+                new { command = "Debug.RunToCursor", handler = (_dispCommandEvents_BeforeExecuteEventHandler)menu_step_runtocursor_preexecute },
+            })
+            {
+                Command command = dte.Commands.Item(step.command);
+                CommandEvents command_events = events.get_CommandEvents(command.Guid, command.ID);
+                command_events.BeforeExecute += step.handler;
+                order_of_operations.Add(() => command_events.BeforeExecute -= step.handler);
+            }
         }
 
         #endregion window initialization
@@ -2024,9 +2074,9 @@ namespace DradaVia.VaDebuggerTools
                 // The two splitter values start equal at 1.0.
                 splitter_p1 = splitter_p2 = 1.0;
 
-                history_sort_column = "At";
+                history_sort_column = "Time";
                 history_sort_ascending = false;
-                skips_sort_column = "Name";
+                skips_sort_column = "Function";
                 skips_sort_ascending = true;
 
                 history_column_indices = new Dictionary<string, int>();

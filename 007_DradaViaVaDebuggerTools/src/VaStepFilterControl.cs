@@ -42,16 +42,16 @@ namespace DradaVia.VaDebuggerTools {
         public VaStepFilterControl(VaDebuggerToolsPackage package, VaStepFilterToolWindow toolwindow) {
             this.package = package;
             this.toolwindow = toolwindow;
-            this.config = package.config;
+            this.config = package.z;
 
             AutoClearClick += (object s, RoutedEventArgs e) => {
                 if (initialization_finished) {
-                    package.StoreConfig(false, true);
+                    package.saveStepFilterState(false, true);
                 }
             };
             ShowAllClick += (object s, RoutedEventArgs e) => {
                 if (initialization_finished) {
-                    package.StoreConfig(false, true);
+                    package.saveStepFilterState(false, true);
                 }
                 this.ApplyChangeShowAll();
             };
@@ -62,7 +62,7 @@ namespace DradaVia.VaDebuggerTools {
             };
             SelectionChanged_tab += (object s, RoutedEventArgs e) => {
                 if (initialization_finished) {
-                    package.StoreConfig(false, true);
+                    package.saveStepFilterState(false, true);
                 }
             };
             this.InitializeComponent();
@@ -95,7 +95,7 @@ namespace DradaVia.VaDebuggerTools {
                                 }
                             } catch (Exception) { }
                             l.col[c.Header.ToString()] = c.Width;
-                            package.StoreConfig(false, true);
+                            package.saveStepFilterState(false, true);
                         }
                     };
                     // apply saved column width when restoring config
@@ -124,7 +124,7 @@ namespace DradaVia.VaDebuggerTools {
                         }
                         l.indices[c.Header.ToString()] = i++;
                     }
-                    package.StoreConfig(false, true);
+                    package.saveStepFilterState(false, true);
                 };
             }
 
@@ -135,7 +135,7 @@ namespace DradaVia.VaDebuggerTools {
                         if (config.splitter_p1 / config.splitter_p2 != control1_row.ActualHeight / control2_row.ActualHeight) {
                             config.splitter_p1 = control1_row.ActualHeight;
                             config.splitter_p2 = control2_row.ActualHeight;
-                            package.StoreConfig(false, true);
+                            package.saveStepFilterState(false, true);
                         }
                     }
                 } catch (Exception) { }
@@ -234,7 +234,7 @@ namespace DradaVia.VaDebuggerTools {
                 if (name != config.history_sort_column || ascending != config.history_sort_ascending) {
                     config.history_sort_column = name;
                     config.history_sort_ascending = ascending;
-                    package.StoreConfig(false, true);
+                    package.saveStepFilterState(false, true);
                 }
             };
             this.skip_list.SortChanged += delegate (SortableListView sender, GridViewColumn column, System.ComponentModel.ListSortDirection direction) {
@@ -243,7 +243,7 @@ namespace DradaVia.VaDebuggerTools {
                 if (name != config.skips_sort_column || ascending != config.skips_sort_ascending) {
                     config.skips_sort_column = name;
                     config.skips_sort_ascending = ascending;
-                    package.StoreConfig(false, true);
+                    package.saveStepFilterState(false, true);
                 }
             };
 
@@ -254,7 +254,7 @@ namespace DradaVia.VaDebuggerTools {
                     return; // do not send initialization message again
                 }
                 initialization_finished = true;
-                package.OnMyControlInitializationFinished();
+                package.initStepFilterControl();
                 onShowDefaultSkipsClick(null, null);
             };
         }
@@ -295,9 +295,9 @@ namespace DradaVia.VaDebuggerTools {
                 control2_label.Visibility = Visibility.Collapsed;
             }
             if (!changed) {
-                VaDebuggerToolsPackage.me.UpdateGUI();
+                VaDebuggerToolsPackage.me.refreshStepFilterControl();
                 if (initialization_finished) {
-                    package.StoreConfig(false, true);
+                    package.saveStepFilterState(false, true);
                 }
             }
         }
@@ -305,11 +305,11 @@ namespace DradaVia.VaDebuggerTools {
         internal void ApplyChangeShowAll() {
         }
 
-        public bool IsSolutionLoaded() {
+        public bool is_solution_loaded() {
             return solution_loaded;
         }
 
-        public void ApplySolutionChangeGUI(bool solution_loaded) {
+        public void set_solution_loaded(bool solution_loaded) {
             if (this.solution_loaded == solution_loaded) { return; }
             var gv = (GridView)this.skip_list.View;
             if (this.solution_loaded) {
@@ -318,6 +318,31 @@ namespace DradaVia.VaDebuggerTools {
                 this.history_list.IsEnabled = true;
             }
             this.solution_loaded = solution_loaded;
+        }
+
+        /// <summary>
+        /// Brings the menus' check marks in line with the config.
+        /// </summary>
+        internal void update_lazily_loaded_checkboxes() {
+            foreach (var button in new[] { settings_button, settings_button2 }) {
+                foreach (var item in button.ContextMenu.Items.OfType<MenuItem>()) {
+                    var binding = System.Windows.Data.BindingOperations.GetBindingExpression(item, MenuItem.IsCheckedProperty);
+                    if (binding != null) {
+                        binding.UpdateTarget();
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Applies the config's layout and column choices.
+        /// </summary>
+        internal void update_lazily_loaded_rows_and_columns() {
+            OnChangeSplitLayoutClick();
+            this.ShowModuleColumnClick(null, null);
+            this.ShowFilenameColumnClick(null, null);
+            this.ShowEventColumnClick(null, null);
+            this.ShowTimeColumnClick(null, null);
         }
 
         public void ApplySort() {
@@ -453,11 +478,26 @@ namespace DradaVia.VaDebuggerTools {
                 onListViewItemToggleEnable(sender, null);
                 e.Handled = true;
             }
+            onSkipFlagsKey(sender, e, skip_list);
         }
 
         private void onPreviewKeyDown_DebugEvents(object sender, KeyEventArgs e) {
             if (e.Key == Key.Space && !e.IsRepeat && history_list.SelectedItems.Count > 0) {
                 onListViewItemToggleEnable(sender, null);
+                e.Handled = true;
+            }
+            onSkipFlagsKey(sender, e, history_list);
+        }
+
+        /// <summary>
+        /// G flips Global and A flips All Templates on the selected rows.
+        /// </summary>
+        public event RoutedEventHandler SkipFlagsToggled;
+        private void onSkipFlagsKey(object sender, KeyEventArgs e, ListView list) {
+            if ((e.Key == Key.G || e.Key == Key.A) && Keyboard.Modifiers == ModifierKeys.None && !e.IsRepeat && list.SelectedItems.Count > 0) {
+                if (SkipFlagsToggled != null) {
+                    SkipFlagsToggled(sender, new SkipToggleEventArgs(e.Key == Key.G ? SkipToggleEventArgs.Toggle.skip_global : SkipToggleEventArgs.Toggle.all_templates));
+                }
                 e.Handled = true;
             }
         }
@@ -534,5 +574,18 @@ namespace DradaVia.VaDebuggerTools {
         }
 
         public VaDebuggerToolsPackage.configdata config { get; private set; }
+    }
+
+    /// <summary>
+    /// Which flag of the selected rows to flip.
+    /// </summary>
+    internal class SkipToggleEventArgs : RoutedEventArgs {
+        public enum Toggle { skip_global, all_templates }
+
+        public readonly Toggle toggle;
+
+        public SkipToggleEventArgs(Toggle toggle) {
+            this.toggle = toggle;
+        }
     }
 }
