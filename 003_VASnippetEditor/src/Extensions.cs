@@ -34,12 +34,14 @@ namespace VASnippetEditor
             return adorners == null ? null : adorners.OfType<T>().FirstOrDefault();
         }
 
+        // The list's items panel, which scrolls by items.
         internal static IScrollInfo GetScrollInfo(this ListBox list)
         {
-            return WindowHelp.GetChildOfType(list, typeof(IScrollInfo)) as IScrollInfo;
+            var presenter = WindowHelp.GetChildOfType<ItemsPresenter>(list);
+            return presenter != null && VisualTreeHelper.GetChildrenCount(presenter) > 0 ? VisualTreeHelper.GetChild(presenter, 0) as IScrollInfo : null;
         }
 
-        // Scrolls the list so that item sits in the middle of the view (the list scrolls by items).
+        // Scrolls the list so that item sits in the middle of the view.
         internal static void ScrollToCenterOfView(this ListBox list, object item)
         {
             list.ScrollIntoView(item);
