@@ -55,7 +55,7 @@ namespace VASnippetEditor
         {
             var what = e.Data.GetData(typeof(Snippet)) as Snippet;
             var where = SnippetAt(e.OriginalSource);
-            if (IsEnabled && what != null && where != null)
+            if (IsEnabled && what != null && where != null && what != where)
             {
                 m_manager.ReorderItems(what, where);
                 m_manager.CurrentFile.IsDirty = true;
