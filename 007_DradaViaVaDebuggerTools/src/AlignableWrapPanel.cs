@@ -86,16 +86,16 @@ namespace DradaVia.VaDebuggerTools
 
                     accumulatedHeight += curLineSize.Height;
                     curLineSize = childSize;
+                    firstInLine = i;
 
                     if (childSize.Width > arrangeBounds.Width) //the element is wider then the constraint - give it a separate line                    
                     {
-                        // ++i consumes the oversized child so the next line starts after it; the
-                        // loop's own i++ then moves on, and firstInLine is set to that index.
-                        ArrangeLine(accumulatedHeight, childSize, arrangeBounds.Width, i, ++i, curLine++);
+                        // The oversized child has its line alone; the next line starts with the
+                        // child after it, which the loop then adds as usual.
+                        ArrangeLine(accumulatedHeight, childSize, arrangeBounds.Width, i, ++firstInLine, curLine++);
                         accumulatedHeight += childSize.Height;
                         curLineSize = new Size();
                     }
-                    firstInLine = i;
                 }
                 else //continue to accumulate a line
                 {
@@ -104,8 +104,6 @@ namespace DradaVia.VaDebuggerTools
                 }
             }
 
-            // Also runs with an empty final line after an oversized child, when it arranges
-            // nothing.
             if (firstInLine < children.Count) //arrange the leftover line
                 ArrangeLine(accumulatedHeight, curLineSize, arrangeBounds.Width, firstInLine, children.Count, curLine++);
 
