@@ -13,6 +13,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xml;
+using VaWPFTheming;
 
 
 namespace VASnippetEditor
@@ -204,7 +205,7 @@ namespace VASnippetEditor
 			if (index != -1 && (int)this.SnippetScope != index)
 			{
 				this.SnippetScope = (Snippet.Scope)index;
-				ApplyCurrentSettings(asynch: true);
+				ApplyCurrentSettings(force: true);
 			}
 		}
 

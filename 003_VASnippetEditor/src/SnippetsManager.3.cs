@@ -3,16 +3,15 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using VAC.Parsing;
 using ICSharpCode.AvalonEdit;
 using System.Windows.Controls;
 using System.ComponentModel;
 using System.Windows.Media;
 using System.Windows.Input;
-using WPFControls;
 #if !NO_XML
 using System.Xml.Schema;
 using System.Xml.Linq;
+using VaWPFTheming;
 #endif
 
 namespace VASnippetEditor
@@ -293,7 +292,7 @@ namespace VASnippetEditor
                                 }
                             }
                             break;
-                        case SF_Searching.SetFilterResult.Changed:
+                        case SF_Searching.SetFilterResult.OK:
                             {
                                 ApplyCurrentSettings(true);
                             }

@@ -6,9 +6,9 @@ using System.Windows.Input;
 using System.Windows.Automation;
 using System.Windows.Threading;
 using System.Windows.Media.Effects;
-using WPFToolbox;
 using System.Runtime.CompilerServices;
 using System.ComponentModel;
+using VaWPFTheming;
 
 namespace VASnippetEditor
 {
@@ -713,7 +713,7 @@ namespace VASnippetEditor
 					var mask = ReservedStringGroup.TypeMask.Any;
 					if (!this.Current.IsCreateFromUsage)
 					{
-						mask &= ~ReservedStringGroup.TypeMask.CreateFromUsage;
+						mask &= ~ReservedStringGroup.TypeMask.Refactor_FromUsage;
 					}
 					return mask;
 				}

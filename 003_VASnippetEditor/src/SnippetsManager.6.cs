@@ -33,9 +33,8 @@ using System.Windows.Media.Effects;
 //for syntax highlighting
 using System.Windows.Media.TextFormatting;
 
-using WPF_Mockup;
-
 using System.Windows.Documents.Serialization;
+using VaWPFTheming;
 
 namespace VASnippetEditor
 {
