@@ -187,7 +187,6 @@ namespace GitHubPlugin
         {
             var request = (HttpWebRequest)WebRequest.Create(url);
             request.UserAgent = "GitHubPlugin";
-            request.Accept = "application/vnd.github+json";
             if (config.authentication_type == GitHubConfigDlg.GitHubConfigData.AuthenticationType.username_password)
             {
                 request.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(config.username + ":" + config.password));

@@ -1,11 +1,11 @@
 /*
  * Stands in for GitHub's REST API on this machine: an HTTP server on 127.0.0.1 that answers the two
  * requests the GitHub plug-in makes from a JSON data file:
- *   GET [/api/v3]/repos/{owner}/{repo}/issues/{n}             the issue, "comments" being its count
- *   GET [/api/v3]/repos/{owner}/{repo}/issues/{n}/comments    oldest first, per_page and page
+ *   GET /api/v3/repos/{owner}/{repo}/issues/{n}             the issue, "comments" being its count
+ *   GET /api/v3/repos/{owner}/{repo}/issues/{n}/comments    oldest first, per_page and page
  * Data file: {"token": "...", "repos": {"owner/repo": [{"number": 1, "title": "...", "state": "open",
  *   "user": {"login": "..."}, "body": "...", "comments": [{"user": {"login": "..."}, "body": "..."}]}]}}
- * With a "token" every request must carry it (token/Bearer, or as Basic password), else 401.
+ * With a "token" every request must carry it ("token ..." or as Basic password), else 401.
  * Usage: GitHubApi <port> <data.json>    Enter stops it.
  */
 using System;
@@ -22,7 +22,7 @@ namespace GitHubApi
 {
     public class Server : IDisposable
     {
-        static readonly Regex route = new Regex(@"^(?:/api/v3)?/repos/([^/]+/[^/]+)/issues/(\d+)(/comments)?$");
+        static readonly Regex route = new Regex(@"^/api/v3/repos/([^/]+/[^/]+)/issues/(\d+)(/comments)?$");
         readonly JavaScriptSerializer json = new JavaScriptSerializer();
         readonly HttpListener listener = new HttpListener();
         readonly Dictionary<string, object> data;
@@ -70,7 +70,7 @@ namespace GitHubApi
                 string auth = request.Headers["Authorization"] ?? "";
                 if (auth.StartsWith("Basic "))
                     auth = Encoding.UTF8.GetString(Convert.FromBase64String(auth.Substring(6)));
-                if (auth != "token " + token && auth != "Bearer " + token && !auth.EndsWith(":" + token))
+                if (auth != "token " + token && !auth.EndsWith(":" + token))
                 {
                     body = new Dictionary<string, object> { ["message"] = "Bad credentials" };
                     return 401;

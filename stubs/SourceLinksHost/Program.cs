@@ -9,6 +9,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using DradaVia.SourceLinks;
@@ -31,6 +32,13 @@ namespace SourceLinksHost
 
         public static IPluginFactory LoadFactory(string path)
         {
+            // The plug-in's own dependencies ship beside it, in whatever version it asks for them.
+            string dir = Path.GetDirectoryName(Path.GetFullPath(path));
+            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
+            {
+                string file = Path.Combine(dir, new AssemblyName(e.Name).Name + ".dll");
+                return File.Exists(file) ? Assembly.LoadFrom(file) : null;
+            };
             var type = Assembly.LoadFrom(path).GetTypes().First(t => typeof(IPluginFactory).IsAssignableFrom(t) && !t.IsAbstract);
             return (IPluginFactory)Activator.CreateInstance(type);
         }

@@ -61,11 +61,12 @@ namespace Tests.GitHub
         }
 
         [Fact]
-        public void UnknownIssueAndWrongOrMissingTokenGiveAShortMessage()
+        public void UnknownIssueAndWrongOrMissingTokenGiveAShortMessage_BasicSignInPasses()
         {
             Assert.Contains("(404)", Call(Plugin("authentication_type", "token", "token", "s3cret", "repository_location", "url", "url", repo), "tooltip", "ValueText=7"));
             Assert.Contains("(401)", Call(Plugin("authentication_type", "token", "token", "wrong"), "tooltip", "ValueText=1"));
             Assert.Contains("(401)", Call(Plugin("authentication_type", "unauthenticated"), "tooltip", "ValueText=1"));
+            Assert.Contains("(open)", Call(Plugin("authentication_type", "username_password", "username", "mona", "password", "s3cret"), "tooltip", "ValueText=1"));
             PluginUtils.DeleteSettingsStore(linkId);
         }
 
