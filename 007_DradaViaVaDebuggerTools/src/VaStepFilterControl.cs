@@ -68,6 +68,8 @@ namespace DradaVia.VaDebuggerTools {
             this.InitializeComponent();
             this.control1.ApplyTemplate();
             this.history_list = (SortableListView)(this.control1.Template.FindName("history_list", this.control1));
+            // handlers on a local type inside a template get no connection from the markup compiler
+            this.history_list.PreviewKeyDown += onPreviewKeyDown_DebugEvents;
             this.last_action_column = (GridViewColumn)(this.control1.Template.FindName("last_action_column", this.control1));
             this.last_time_column = (GridViewColumn)(this.control1.Template.FindName("last_time_column", this.control1));
             this.module_column = (GridViewColumn)(this.control1.Template.FindName("module_column", this.control1));
@@ -76,6 +78,9 @@ namespace DradaVia.VaDebuggerTools {
             this.control2.ApplyTemplate();
             this.skip_list = (SortableListView)(this.control2.Template.FindName("skip_list", this.control2));
             this.skip_list.AllowUserDefinedSort();
+            this.skip_list.SelectionChanged += onSelectionChanged_skips;
+            this.skip_list.KeyDown += onKeyDown_skips;
+            this.skip_list.PreviewKeyDown += onPreviewKeyDown_skips;
             this.filename_column2 = (GridViewColumn)(this.control2.Template.FindName("filename_column2", this.control2));
 
             // catch column width/indices change too
