@@ -7,26 +7,10 @@ using System.Windows;
 namespace VaWPFTheming
 {
     /// <summary>
-    /// The IDE the theme comes from, its main window, and the themed windows and tool windows that
-    /// use it.
+    /// The IDE the theme comes from, its main window, and the themed windows that use it.
     /// </summary>
     public static class ThemeContext
     {
-        /// <summary>
-        /// One user's hold on the context: a window attached to it or a tool window's control.
-        /// Disposing it takes the window out of the context.
-        /// </summary>
-        public sealed class ThemeContextData : IDisposable
-        {
-            internal Window Window;
-            public void Dispose()
-            {
-                if (Window != null)
-                    s_windows.Remove(Window);
-                Window = null;
-            }
-        }
-
         static readonly List<Window> s_windows = new List<Window>();
         static bool s_checked;
 
@@ -89,21 +73,14 @@ namespace VaWPFTheming
             ThemeChecker.CheckThemeKeys();
         }
 
-        public static ThemeContextData EnsureContextInitialized()
-        {
-            EnsureAssemblyLoaded();
-            return new ThemeContextData();
-        }
-
         /// <summary>
         /// Makes the window the context's last window until it closes.
         /// </summary>
         public static void AttachWindow(Window wnd)
         {
-            ThemeContextData data = EnsureContextInitialized();
-            data.Window = wnd;
+            EnsureAssemblyLoaded();
             s_windows.Add(wnd);
-            wnd.Closed += (s, e) => data.Dispose();
+            wnd.Closed += (s, e) => s_windows.Remove(wnd);
         }
     }
 }

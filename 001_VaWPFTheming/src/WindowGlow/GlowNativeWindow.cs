@@ -101,8 +101,8 @@ namespace VaWPFTheming.WindowGlow
                     base.WndProc(ref m);
                     UpdatePlacement();
                     return;
-                case 0x0020: // WM_SETCURSOR: the owner's edges show the resize cursors
-                    Cursor cursor = ToCursor(_forms[0].GetResizeCursor(false));
+                case 0x0020: // WM_SETCURSOR: the owner's edges show the resize cursors, unless it is maximised
+                    Cursor cursor = WinGlowAPI.IsZoomed(Handle) ? null : ToCursor(_forms[0].GetResizeCursor(false));
                     if (cursor != null)
                     {
                         Cursor.Current = cursor;
@@ -112,7 +112,7 @@ namespace VaWPFTheming.WindowGlow
                     break;
                 case 0x0201: // WM_LBUTTONDOWN: a press on the owner's edge drags that side
                     GlowForm.Position pos = _forms[0].GetDragFormPosition();
-                    if (pos != GlowForm.Position.None && _forms[0].GetResizeCursor(false) != GlowForm.CursorType.Default)
+                    if (pos != GlowForm.Position.None && !WinGlowAPI.IsZoomed(Handle) && _forms[0].GetResizeCursor(false) != GlowForm.CursorType.Default)
                     {
                         _forms[(int)pos].StartDragResize();
                         return;
