@@ -11,7 +11,6 @@ using System.Windows.Input;
 #if !NO_XML
 using System.Xml.Schema;
 using System.Xml.Linq;
-using VaWPFTheming;
 #endif
 
 namespace VASnippetEditor

@@ -8,7 +8,6 @@ using System.Windows.Threading;
 using System.Windows.Media.Effects;
 using System.Runtime.CompilerServices;
 using System.ComponentModel;
-using VaWPFTheming;
 
 namespace VASnippetEditor
 {

@@ -10,8 +10,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using ICSharpCode.AvalonEdit.Folding;
-
 using System.Text;
 using System.ComponentModel;
 using System.Xml.XPath;

@@ -81,8 +81,11 @@ namespace ICSharpCode.AvalonEdit.Document
 
 		public string GetText(ISegment segment) { return GetText(segment.Offset, segment.Length); }
 
+		// replacing nothing with nothing changes nothing: no undo step, no events
 		public void Replace(int offset, int length, string newText)
 		{
+			if (length == 0 && newText.Length == 0)
+				return;
 			string removed = text.Substring(offset, length);
 			text = text.Remove(offset, length).Insert(offset, newText);
 			UndoStack.Push(offset, removed, newText);
