@@ -1071,8 +1071,7 @@ namespace DradaVia.VaDebuggerTools
             stepFilterControl.IsGlobal_history += StepFilterControlHistoryChanged;
             stepFilterControl.AllTemplatesChanged_history += StepFilterControlHistoryChanged;
             stepFilterControl.SkipEnabledChanged_skips += StepFilterControlSkipsChanged;
-            stepFilterControl.SkipEnabledChanged_history += (sender, e) => { if (((ToggleButton)sender).IsChecked == true) StepFilterControlEnable(sender, e); };
-            stepFilterControl.SkipEnabledChanged_history += (sender, e) => { if (((ToggleButton)sender).IsChecked != true) StepFilterControlDisable(sender, e); };
+            stepFilterControl.SkipEnabledChanged_history += (sender, e) => { if (((ToggleButton)sender).IsChecked == true) StepFilterControlEnable(sender, e); else StepFilterControlDisable(sender, e); };
             stepFilterControl.DescriptionTextChanged_skips += StepFilterControlSkipEdited;
             stepFilterControl.DescriptionTextChanged_history += StepFilterControlHistoryEdited;
             stepFilterControl.IsGlobal_skips += StepFilterControlSkipOptionChanged;
