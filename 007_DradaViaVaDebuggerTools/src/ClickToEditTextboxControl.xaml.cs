@@ -11,7 +11,8 @@ namespace DradaVia.VaDebuggerTools
     {
         /// <summary>
         /// Changing Text raises the bubbling TextChanged routed event through
-        /// OnTextChangedCallBack, so both the label and the edit box follow this one value.
+        /// OnTextChangedCallBack once the user has opened the edit box (the value a binding first
+        /// gives raises nothing), so both the label and the edit box follow this one value.
         /// </summary>
         public static readonly System.Windows.DependencyProperty TextProperty =
             System.Windows.DependencyProperty.Register("Text", typeof(String), typeof(ClickToEditTextboxControl),
@@ -21,6 +22,8 @@ namespace DradaVia.VaDebuggerTools
             System.Windows.EventManager.RegisterRoutedEvent("TextChanged", RoutingStrategy.Bubble, typeof(TextChangedEventHandler), typeof(ClickToEditTextboxControl));
 
         public delegate void TextChangedEventHandler(Object sender, TextChangedRoutedEventArgs args);
+
+        private bool edited;
 
         public ClickToEditTextboxControl()
         {
@@ -36,7 +39,7 @@ namespace DradaVia.VaDebuggerTools
         private static void OnTextChangedCallBack(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             ClickToEditTextboxControl control = sender as ClickToEditTextboxControl;
-            if (control != null) control.RaiseEvent(new TextChangedRoutedEventArgs(control, TextChangedEvent, null, control.Text));
+            if (control != null && control.edited) control.RaiseEvent(new TextChangedRoutedEventArgs(control, TextChangedEvent, null, control.Text));
         }
 
         public event RoutedEventHandler TextChanged { add { AddHandler(TextChangedEvent, value); } remove { RemoveHandler(TextChangedEvent, value); } }
@@ -53,6 +56,7 @@ namespace DradaVia.VaDebuggerTools
         private void textBlockName_MouseDown(object sender, MouseButtonEventArgs e)
         {
             TextBox txtBox = (TextBox)((Grid)((TextBlock)sender).Parent).Children[1];
+            edited = true;
             txtBox.Visibility = System.Windows.Visibility.Visible;
             ((TextBlock)sender).Visibility = System.Windows.Visibility.Collapsed;
             // Focus is deferred through the dispatcher so it runs after the box has been made

@@ -70,6 +70,7 @@ namespace DradaVia.VaDebuggerTools {
             this.history_list = (SortableListView)(this.control1.Template.FindName("history_list", this.control1));
             // handlers on a local type inside a template get no connection from the markup compiler
             this.history_list.PreviewKeyDown += onPreviewKeyDown_DebugEvents;
+            this.history_list.AddHandler(ClickToEditTextboxControl.TextChangedEvent, new ClickToEditTextboxControl.TextChangedEventHandler(onDescriptionTextChanged_history));
             this.last_action_column = (GridViewColumn)(this.control1.Template.FindName("last_action_column", this.control1));
             this.last_time_column = (GridViewColumn)(this.control1.Template.FindName("last_time_column", this.control1));
             this.module_column = (GridViewColumn)(this.control1.Template.FindName("module_column", this.control1));
@@ -81,6 +82,7 @@ namespace DradaVia.VaDebuggerTools {
             this.skip_list.SelectionChanged += onSelectionChanged_skips;
             this.skip_list.KeyDown += onKeyDown_skips;
             this.skip_list.PreviewKeyDown += onPreviewKeyDown_skips;
+            this.skip_list.AddHandler(ClickToEditTextboxControl.TextChangedEvent, new ClickToEditTextboxControl.TextChangedEventHandler(onDescriptionTextChanged_skips));
             this.filename_column2 = (GridViewColumn)(this.control2.Template.FindName("filename_column2", this.control2));
 
             // catch column width/indices change too
@@ -88,7 +90,7 @@ namespace DradaVia.VaDebuggerTools {
                 new { view = this.history_list.View as GridView, col = config.history_column_widths, indices = config.history_column_indices },
                 new { view = this.skip_list.View as GridView, col = config.skips_column_widths, indices = config.skips_column_indices },
             }) {
-                bool indices_reset = l.indices.Count != l.view.Columns.Count;
+                bool indices_reset = l.indices.Count == 0;
                 if (indices_reset) { l.indices.Clear(); }
                 int ii = 0;
                 foreach (GridViewColumn c in l.view.Columns) {
@@ -479,6 +481,7 @@ namespace DradaVia.VaDebuggerTools {
         }
 
         private void onPreviewKeyDown_skips(object sender, KeyEventArgs e) {
+            if (e.OriginalSource is TextBox) { return; } // typing in a description
             if (e.Key == Key.Space && !e.IsRepeat && skip_list.SelectedItems.Count > 0) {
                 onListViewItemToggleEnable(sender, null);
                 e.Handled = true;
@@ -487,6 +490,7 @@ namespace DradaVia.VaDebuggerTools {
         }
 
         private void onPreviewKeyDown_DebugEvents(object sender, KeyEventArgs e) {
+            if (e.OriginalSource is TextBox) { return; } // typing in a description
             if (e.Key == Key.Space && !e.IsRepeat && history_list.SelectedItems.Count > 0) {
                 onListViewItemToggleEnable(sender, null);
                 e.Handled = true;

@@ -13,6 +13,10 @@ namespace DradaVia.VaDebuggerTools.SymbolsExplorer
             this.Caption = Resources.SymbolsExplorerTitle;
             this.BitmapResourceID = 301;
             this.BitmapIndex = 1;
+
+            // an empty content control (the window's contents are not in this source); without
+            // content the shell cannot create the pane
+            this.Content = new System.Windows.Controls.UserControl();
         }
     }
 }
