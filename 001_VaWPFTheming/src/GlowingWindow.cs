@@ -115,7 +115,14 @@ namespace VaWPFTheming
         {
             // Registers the window with the theme context as soon as it is constructed.
             ThemeContext.AttachWindow(this);
+            // The commands of the themed template's caption buttons.
+            CommandBindings.Add(new CommandBinding(SystemCommands.MinimizeWindowCommand, (s, e) => WindowState = WindowState.Minimized));
+            CommandBindings.Add(new CommandBinding(SystemCommands.MaximizeWindowCommand, (s, e) => WindowState = WindowState == WindowState.Maximized ? WindowState.Normal : WindowState.Maximized));
+            CommandBindings.Add(new CommandBinding(SystemCommands.CloseWindowCommand, (s, e) => Close()));
+            CommandBindings.Add(new CommandBinding(HelpCommand, (s, e) => ((WindowHelp.IHelpWindow)this).ShowHelp(), (s, e) => e.CanExecute = this is WindowHelp.IHelpWindow));
         }
+        // The caption's help button; it has no key gesture, F1 goes through OnPreviewKeyDown.
+        public static readonly RoutedCommand HelpCommand = new RoutedCommand("Help", typeof(GlowingWindow));
         // To be overriden
         protected virtual void OnLoaded(RoutedEventArgs e)
         {
@@ -170,6 +177,12 @@ namespace VaWPFTheming
             if (m_themed_maximize_button != null)
             {
                 m_themed_maximize_button.Visibility = MaximizeEnabled ? Visibility.Visible : Visibility.Collapsed;
+            }
+            // The window has no native caption once borderless; the template's caption moves it.
+            UIElement caption = GetTemplateChild("CaptionBar") as UIElement;
+            if (caption != null)
+            {
+                caption.MouseLeftButtonDown += (s, e) => DragMove();
             }
         }
         protected override void OnPreviewKeyDown(KeyEventArgs e)

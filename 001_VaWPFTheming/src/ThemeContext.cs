@@ -13,6 +13,7 @@ namespace VaWPFTheming
     {
         static readonly List<Window> s_windows = new List<Window>();
         static bool s_checked;
+        static ResourceDictionary s_styles;
 
         /// <summary>
         /// Major version of the hosting devenv.exe (10 for VS2010, 11 for VS2012 ...), 0 outside
@@ -48,7 +49,7 @@ namespace VaWPFTheming
 
         /// <summary>
         /// A named style (such as "VS2012Window") from the last attached window's resources or the
-        /// application's; null when there is none.
+        /// application's, else from this assembly's own (src/ThemeStyles.xaml); null when there is none.
         /// </summary>
         public static object GetThemeStyle(string name)
         {
@@ -58,6 +59,12 @@ namespace VaWPFTheming
             object style = wnd != null ? wnd.TryFindResource(name) : null;
             if (style == null && Application.Current != null)
                 style = Application.Current.TryFindResource(name);
+            if (style == null)
+            {
+                if (s_styles == null)
+                    s_styles = (ResourceDictionary)Application.LoadComponent(new Uri("/VaWPFTheming;component/src/ThemeStyles.xaml", UriKind.Relative));
+                style = s_styles[name];
+            }
             return style;
         }
 
