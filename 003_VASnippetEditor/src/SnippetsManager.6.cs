@@ -327,7 +327,7 @@ namespace VASnippetEditor
                 if (undo_keybinding != null)
                 {
                     me.m_window.InputBindings.Remove(undo_keybinding);
-                    undo_command = null;
+                    undo_action = null;
                 }
             }, () => { return can_execute == null || can_execute(); });
             undo_keybinding = new KeyBinding(undo_command, Key.Z, ModifierKeys.Control);
