@@ -207,10 +207,17 @@ namespace VaWPFTheming
         /// </summary>
         public static bool ContainsFocus(DependencyObject obj, Window w)
         {
-            var focus = FocusManager.GetFocusedElement(w) as DependencyObject;
-            while (focus != null && focus != obj)
-                focus = (focus is Visual ? VisualTreeHelper.GetParent(focus) : null) ?? LogicalTreeHelper.GetParent(focus);
-            return focus != null;
+            return obj.IsParentOf(FocusManager.GetFocusedElement(w) as DependencyObject);
+        }
+
+        /// <summary>
+        /// True when child is parent itself or lies below it in the visual or logical tree.
+        /// </summary>
+        public static bool IsParentOf(this DependencyObject parent, DependencyObject child)
+        {
+            while (child != null && child != parent)
+                child = (child is Visual ? VisualTreeHelper.GetParent(child) : null) ?? LogicalTreeHelper.GetParent(child);
+            return child != null;
         }
 
         /// <summary>

@@ -15,14 +15,6 @@ namespace VASnippetEditor
 {
     static class Extensions
     {
-        // True when child is parent itself or lies below it in the visual or logical tree.
-        internal static bool IsParentOf(this DependencyObject parent, DependencyObject child)
-        {
-            while (child != null && child != parent)
-                child = (child is Visual ? VisualTreeHelper.GetParent(child) : null) ?? LogicalTreeHelper.GetParent(child);
-            return child != null;
-        }
-
         internal static Adorner[] GetChildAdorners(this AdornerDecorator decor)
         {
             return decor.Child == null || decor.AdornerLayer == null ? null : decor.AdornerLayer.GetAdorners(decor.Child);

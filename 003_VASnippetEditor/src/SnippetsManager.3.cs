@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using System.Windows.Media;
 using System.Windows.Input;
+using VaWPFTheming;
 #if !NO_XML
 using System.Xml.Schema;
 using System.Xml.Linq;

@@ -91,7 +91,6 @@ namespace DradaVia.VaDebuggerTools {
                 new { view = this.skip_list.View as GridView, col = config.skips_column_widths, indices = config.skips_column_indices },
             }) {
                 bool indices_reset = l.indices.Count == 0;
-                if (indices_reset) { l.indices.Clear(); }
                 int ii = 0;
                 foreach (GridViewColumn c in l.view.Columns) {
                     ((INotifyPropertyChanged)c).PropertyChanged += (object s, PropertyChangedEventArgs e) => {
