@@ -160,7 +160,7 @@ namespace VASnippetEditor
       }
     }
 
-    private Match GetMatchTimeout(string i_str, int start_index) { return ExecTimeout(() => m_regex.Match(i_str, 0), TimeSpan.FromSeconds(1)); }
+    private Match GetMatchTimeout(string i_str, int start_index) { return ExecTimeout(() => m_regex.Match(i_str, start_index), TimeSpan.FromSeconds(1)); }
     private Match GetNextMatchTimeout(Match match) { return ExecTimeout(() => match.NextMatch(), TimeSpan.FromSeconds(1)); }
 
     internal Match GetNextMatch(string i_str, Match start_match)
@@ -209,7 +209,7 @@ namespace VASnippetEditor
           if (!m_whole_word)
           {
             Match m = GetMatchTimeout(i_str, start_index);
-            if (m.Success)
+            if (m != null && m.Success)
               return m;
             return null;
           }
@@ -272,7 +272,7 @@ namespace VASnippetEditor
               foreach (Match mtch in m_regex.Matches(s_target))
               {
                 if (mtch.Length == 0)
-                  break;
+                  continue;
                 int prev_index = mtch.Index - 1;
                 int next_index = mtch.Index + mtch.Length;
                 bool first_is_word = m_word_regex.IsMatch(mtch.Value.Substring(0, 1));
@@ -366,7 +366,7 @@ namespace VASnippetEditor
           CurrentExpr = expr;
         }
       }
-      catch (System.Exception) {}
+      catch (System.Exception ex) { error_msg = ex.Message; m_exp = null; return false; }
       finally       { if (m_exp != null) m_exp.ErrOut = null; }
 
       error_msg = null;

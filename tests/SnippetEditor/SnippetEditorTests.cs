@@ -65,5 +65,14 @@ namespace Tests.SnippetEditor
             // a literal $$ alone is no user input
             Assert.Null(Placeholder.FindDollarEnclosed("x $$ y", 0, p => p.isUserKW, false));
         }
+
+        [Fact]
+        public void SearchMatchStartsAtTheGivenIndex()
+        {
+            var filter = new SF_Searching();
+            Exception ex;
+            filter.SetFilter("Code", "ab", false, false, false, false, out ex);
+            Assert.Equal(3, filter.GetMatch("ab ab", 1).Index);
+        }
     }
 }

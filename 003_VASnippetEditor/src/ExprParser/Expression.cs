@@ -28,7 +28,7 @@ namespace ExprParser
 			string.Format(@"\s*({0}|{1}|{2}|{3}|{4}|{5}|{6})\s*", p0, p1, p2, p3, p4, p5, p6),
 			RegexOptions.Compiled
 		);
-		private static Regex m_case_regex = new Regex(@"(?<=(\W|^\W*))\bCASE\b\s.*\s\bEND\b(?=(\W|\W*$))", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+		private static Regex m_case_regex = new Regex(@"(?<=(\W|^\W*))\bCASE\b\s.*?\s\bEND\b(?=(\W|\W*$))", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 		private static Regex m_case_regex_replace_case = new Regex(@"^\bCASE\b\s+(WHEN\s)?", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 		private static Regex m_case_regex_replace_end = new Regex(@"\s\bEND\b$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 		private static Regex m_case_regex_replace_else = new Regex(@"\s\b(WHEN|THEN|ELSE)\b\s", RegexOptions.IgnoreCase | RegexOptions.Compiled);
@@ -504,7 +504,7 @@ namespace ExprParser
 			}
 
 			if (value is string)
-				return double.TryParse(value as string, out number);
+				return double.TryParse(value as string, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out number);
 
 			number = 0;
 			return false;
@@ -763,7 +763,7 @@ namespace ExprParser
 		{
 			if (ErrOut != null)
 			{
-				ErrOut.Write("Query error: " + msg, args);
+				ErrOut.Write("Query error: " + (args.Length == 0 ? msg : string.Format(msg, args)));
 				ErrOut.WriteLine(" (at {0}: '{1}')", CurrPos , CurrText ?? "");
 			}
 		}
@@ -872,13 +872,13 @@ namespace ExprParser
 						if (like_pattern == null || like_source != pat)
 						{
 							like_source = pat;
-							like_pattern = Regex.Escape(pat);
+							like_pattern = "^" + Regex.Escape(pat) + "$";
 							like_pattern = like_pattern.Replace("%", ".*?");
 							like_pattern = like_pattern.Replace("_", ".");
 							like_pattern = like_pattern.Replace(@"\[", "[").Replace(@"\]", "]").Replace(@"\^", "^");
 						}
 
-						bool result = Regex.IsMatch(inp, like_pattern, RegexOptions.IgnoreCase);
+						bool result = Regex.IsMatch(inp, like_pattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
 						return result;
 				}; return IsMatch(a[0], a[1], fnc2); } },
 
