@@ -294,6 +294,7 @@ namespace VASnippetEditor
                m_str          = m_parent.m_editor.Text;
                m_thread       = new Thread(new ThreadStart(this.DoWork));
 
+               IsBusy = true; // from the start, so that a newer update stops this one
                m_thread.Start();
             }
          }

@@ -66,6 +66,7 @@ namespace VASnippetEditor
             Ranges.Clear();
             if (rngs != null)
                 Ranges.AddRange(rngs);
+            InvalidateVisual();
         }
         public void Reset(IEnumerable<Match> matches)
         {
@@ -73,6 +74,7 @@ namespace VASnippetEditor
             if (matches != null)
                 foreach (var m in matches)
                     Ranges.Add(new Range(m));
+            InvalidateVisual();
         }
 
         public void Cleanup()

@@ -124,7 +124,18 @@ namespace VASnippetEditor
                 ctrl.PreviewMouseLeftButtonDown -= new MouseButtonEventHandler(control_PreviewMouseLeftButton);
                 ctrl.PreviewMouseLeftButtonUp -= new MouseButtonEventHandler(control_PreviewMouseLeftButton);
                 ctrl.Unloaded -= new RoutedEventHandler(control_Unloaded);
+                ctrl.Loaded -= new RoutedEventHandler(control_Loaded);
+                ctrl.Loaded += new RoutedEventHandler(control_Loaded);
             }
+        }
+
+        // loaded again: the handlers come back as the attached properties stand
+        private static void control_Loaded(object s, RoutedEventArgs ae)
+        {
+            var ctrl = (Control)s;
+            ctrl.Loaded -= new RoutedEventHandler(control_Loaded);
+            TypeChanged(ctrl, new DependencyPropertyChangedEventArgs(Type, null, ctrl.GetValue(Type)));
+            CancelLeftClickOnWrongChanged(ctrl, new DependencyPropertyChangedEventArgs(CancelLeftClickOnWrong, false, ctrl.GetValue(CancelLeftClickOnWrong)));
         }
 
         private static void control_MouseLeave(object s, MouseEventArgs ea)

@@ -380,7 +380,7 @@ namespace VASnippetEditor
         internal void Set(Snippet.Language language, string description, string code, string full_shortcut, string full_title)
         {
             this.m_language_id = language;
-            this.m_type_mask = TypeMask.Empty;
+            this.m_type_mask &= TypeMask.WithTitle | TypeMask.WithShortcut; // kept: the setters below skip unchanged values
 
             this.Description = description;
             this.Code = code;
@@ -394,7 +394,7 @@ namespace VASnippetEditor
         internal void Set(string language, string description, string code, string full_shortcut, string full_title)
         {
             this.m_language_id = LanguageByName(language);
-            this.m_type_mask = TypeMask.Empty;
+            this.m_type_mask &= TypeMask.WithTitle | TypeMask.WithShortcut; // kept: the setters below skip unchanged values
 
             this.Description = description;
             this.Code = code;
@@ -1629,6 +1629,7 @@ namespace VASnippetEditor
             {
                 thread = new Thread(DoWork);
                 thread.IsBackground = true;
+                is_busy = true; // from the start, so that a newer check stops this one
                 thread.Start();
             }
         }

@@ -49,6 +49,7 @@ namespace VASnippetEditor
         protected override System.ComponentModel.PropertyDescriptor SortPropertyCore { get { return m_sort_prop; } }
 
         protected override void RemoveSortCore() {
+            m_is_sorted = false;
             m_sort_dir = ListSortDirection.Ascending;
             m_sort_prop = null;
         }

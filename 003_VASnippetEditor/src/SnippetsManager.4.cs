@@ -67,7 +67,7 @@ namespace VASnippetEditor
 								//huge files are slow, so scroll to view before assigning the document
 								int curr_begin = m_code_src.SelectionStart;
 								int curr_length = m_code_src.SelectionLength;
-								int begin = Math.Min(curr_begin, curr_length);
+								int begin = Math.Min(curr_begin, curr_begin + curr_length);
 								int length = Math.Abs(curr_length);
 								int line_num = snipp.CodeDocument.GetLineByOffset(begin).LineNumber;
 								m_code_src.ScrollToLine(Math.Max(0, line_num - 3));

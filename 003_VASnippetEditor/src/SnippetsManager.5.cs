@@ -96,7 +96,9 @@ namespace VASnippetEditor
                 }
                 else
                 {
-                    return Math.Max(0, m_window.cb_colors.SelectedIndex).ToString();
+                    // a saved index counts no Custom entry: on reload there is none
+                    int custom = (((NamedBrush)m_window.cb_colors.Items[0]).Name == "Custom") ? 1 : 0;
+                    return Math.Max(0, m_window.cb_colors.SelectedIndex - custom).ToString();
                 }
             }
             set

@@ -448,8 +448,8 @@ namespace VASnippetEditor
         {
             if (CMD_Copy_CanExecute() && CMD_Delete_CanExecute())
             {
-                CMD_Copy_Execute();
-                CMD_Delete_Execute();
+                if (CMD_Copy_Execute())
+                    CMD_Delete_Execute();
             }
         }
         bool CMD_Cut_CanExecute()
@@ -457,9 +457,10 @@ namespace VASnippetEditor
             return (CMD_Copy_CanExecute() && CMD_Delete_CanExecute());
         }
         //m_cmd_Copy
-        public ICommand CMD_Copy { get { return m_cmd_Copy ?? (m_cmd_Copy = new RelayCommand(this.CMD_Copy_Execute, this.CMD_Copy_CanExecute)); } }
-        void CMD_Copy_Execute()
+        public ICommand CMD_Copy { get { return m_cmd_Copy ?? (m_cmd_Copy = new RelayCommand(() => this.CMD_Copy_Execute(), this.CMD_Copy_CanExecute)); } }
+        bool CMD_Copy_Execute()
         {
+            bool copied = true;
             Snippet[] sel = GetSelectedSnippets();
             if (sel != null && sel.Length > 0)
             {
@@ -476,11 +477,14 @@ namespace VASnippetEditor
                 {
                     System.Windows.Forms.Clipboard.SetText(xml.ToString(), System.Windows.Forms.TextDataFormat.UnicodeText);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    MessageCenter.ShowError("Error: " + ex.Message, MessageBoxButton.OK);
+                    copied = false;
                 }
                 m_ignore_scroll_into_view++;
             }
+            return copied;
         }
         bool CMD_Copy_CanExecute()
         {

@@ -78,7 +78,7 @@ namespace VASnippetEditor
 			m_txtComp_Text = typeof(TextComposition).GetProperty("Text");
 
 			m_precedence_enabled = true;
-			m_restrict_to_primary_langs = true;
+			m_restrict_to_primary_langs = restrict_to_primary_langs;
 
 			m_filters = new List<SnippetFilter>();
 
@@ -127,9 +127,9 @@ namespace VASnippetEditor
 		// Performs cleanup
 		private void Cleanup()
 		{
-			m_after_cleanup = true;
-
 			ForEachSnippet(CleanupSnippet);
+
+			m_after_cleanup = true;
 
 			if (m_filters != null)
 			{
