@@ -116,8 +116,8 @@ namespace DradaVia.VaDebuggerTools
         private void ArrangeLine(double y, Size lineSize, double boundsWidth, int start, int end, int curLine)
         {
             UIElementCollection children = InternalChildren;
-            // A line as wide as the bounds holds one child, stretched to the full width.
-            if (lineSize.Width >= boundsWidth)  // only one child to arrange in line
+            // A line wider than the bounds holds one over-wide child, fitted to the full width.
+            if (lineSize.Width > boundsWidth)  // only one child to arrange in line
             {
                 if ((end - start) > 0) // line might be empty
                     children[start].Arrange(new Rect(0, y, boundsWidth, lineSize.Height));

@@ -25,8 +25,8 @@ namespace DradaVia.VaDebuggerTools
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Runs for the button being checked and writes back the value that button stands for.
-            return bool.Parse(parameter.ToString());
+            // Only the checked button writes back the value it stands for; an unchecked one writes nothing.
+            return true.Equals(value) ? bool.Parse(parameter.ToString()) : Binding.DoNothing;
         }
 
         #endregion

@@ -22,8 +22,8 @@ namespace DradaVia.VaDebuggerTools
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // The parameter is passed back as given. From XAML this is a string, not an int.
-            return parameter; // ie. some int.
+            // Only the checked button writes back, as the int its parameter stands for.
+            return true.Equals(value) ? int.Parse(parameter.ToString()) : Binding.DoNothing; // ie. some int.
         }
 
         #endregion

@@ -1926,7 +1926,10 @@ namespace DradaVia.VaDebuggerTools
         /// </summary>
         private void menu_step_runtocursor_preexecute(string guid, int id, object CustomIn, object CustomOut, ref bool CancelDefault)
         {
-            last_event.Add(DateTime.UtcNow, StepAction.run_to_cursor);
+            lock (last_event)
+            {
+                last_event.Add(DateTime.UtcNow, StepAction.run_to_cursor);
+            }
         }
         #endregion step
 
