@@ -15,7 +15,7 @@ namespace VaWPFTheming
             // Each getter passes the system color key used as fallback, the theme color name, and
             // optionally a second name in the VSCOLOR_ form; the resolution order between the two
             // names lives in GetColor.
-            get { return GetColor(SystemColors.ControlTextColorKey, "CommandBarTextActiveColorKey", "VSCOLOR_COMMANDBAR_TEXT_SELECTED"); }
+            get { return GetColor(SystemColors.ControlTextColorKey, "CommandBarTextActiveColorKey", "VSCOLOR_COMMANDBAR_TEXT_ACTIVE"); }
         }
 
 
@@ -447,11 +447,7 @@ namespace VaWPFTheming
         public static object MenuBackgroundHighlighted { get { return GetColor(SystemColors.MenuHighlightColorKey, "CommandBarMenuItemMouseOverColorKey", "VSCOLOR_COMMANDBAR_MOUSEOVER_BACKGROUND_BEGIN"); } }
         public static object MenuBackgroundHighlightedMid1 { get { return GetColor(SystemColors.MenuHighlightColorKey, "CommandBarMenuItemMouseOverColorKey", "VSCOLOR_COMMANDBAR_MOUSEOVER_BACKGROUND_MIDDLE1"); } }
         public static object MenuBackgroundHighlightedMid2 { get { return GetColor(SystemColors.MenuHighlightColorKey, "CommandBarMenuItemMouseOverColorKey", "VSCOLOR_COMMANDBAR_MOUSEOVER_BACKGROUND_MIDDLE2"); } }
-        /// <summary>
-        /// The end of the highlight gradient uses the MIDDLE2 name, the same as
-        /// MenuBackgroundHighlightedMid2.
-        /// </summary>
-        public static object MenuBackgroundHighlightedEnd { get { return GetColor(SystemColors.MenuHighlightColorKey, "CommandBarMenuItemMouseOverColorKey", "VSCOLOR_COMMANDBAR_MOUSEOVER_BACKGROUND_MIDDLE2"); } }
+        public static object MenuBackgroundHighlightedEnd { get { return GetColor(SystemColors.MenuHighlightColorKey, "CommandBarMenuItemMouseOverColorKey", "VSCOLOR_COMMANDBAR_MOUSEOVER_BACKGROUND_END"); } }
         public static object MenuIconBackground { get { return GetColor(SystemColors.MenuColorKey, "CommandBarMenuIconBackgroundColorKey", "VSCOLOR_COMMANDBAR_MENU_ICONBACKGROUND"); } }
         public static object MenuSubmenuGlyph { get { return GetColor(SystemColors.MenuColorKey, "CommandBarMenuSubmenuGlyphColorKey", "VSCOLOR_COMMANDBAR_MENU_SUBMENU_GLYPH"); } }
         public static object MenuMouseOverSubmenuGlyph { get { return GetColor(SystemColors.MenuColorKey, "CommandBarMenuMouseOverSubmenuGlyphColorKey", "VSCOLOR_COMMANDBAR_MENU_MOUSEOVER_SUBMENU_GLYPH"); } }

@@ -55,8 +55,8 @@ namespace GitHubPlugin
         /// </summary>
         public static bool Show(GitHubConfigData config)
         {
-            GitHubConfigDlg dlg = new GitHubConfigDlg(config);
-            return (DialogResult.OK == dlg.ShowDialog());
+            using (GitHubConfigDlg dlg = new GitHubConfigDlg(config))
+                return (DialogResult.OK == dlg.ShowDialog());
         }
 
         public GitHubConfigDlg(GitHubConfigData config)

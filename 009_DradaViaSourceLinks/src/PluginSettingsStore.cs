@@ -20,6 +20,7 @@ namespace DradaVia.SourceLinks
         const string ValueEncodedName = "value_encoded";
 
         readonly string _filePath;
+        bool _loadFailed; // a file that could not be read is not overwritten with nothing
 
         public PluginSettingsStore(string filePath)
         {
@@ -100,11 +101,14 @@ namespace DradaVia.SourceLinks
             }
             catch (Exception)
             {
+                _loadFailed = true;
             }
         }
 
         void Save()
         {
+            if (_loadFailed && Count == 0)
+                return;
             try
             {
                 var doc = new XDocument();
