@@ -29,8 +29,9 @@ namespace VASnippetEditor
 
             if (wnd.WindowState == WindowState.Normal)
             {
-                placement = string.Format("{0},{1},{2},{3},{4},{5}", (int)wnd.Left, (int)wnd.Top,
-                    (int)(wnd.Left + wnd.Width), (int)(wnd.Top + wnd.Height), (int)WinAPI.SHOWWINDOW.SHOWNORMAL, 0);
+                System.Windows.Media.Matrix to_device = PresentationSource.FromVisual(wnd).CompositionTarget.TransformToDevice;
+                placement = string.Format("{0},{1},{2},{3},{4},{5}", (int)(wnd.Left * to_device.M11), (int)(wnd.Top * to_device.M22),
+                    (int)((wnd.Left + wnd.Width) * to_device.M11), (int)((wnd.Top + wnd.Height) * to_device.M22), (int)WinAPI.SHOWWINDOW.SHOWNORMAL, 0);
             }
             else
             {

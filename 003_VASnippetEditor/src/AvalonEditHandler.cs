@@ -235,6 +235,7 @@ namespace VASnippetEditor
             private List<MatchSegment> m_segments;
             private Thread          m_thread;
             private HLBackgroundRenderer m_parent;
+            private TextEditor      m_editor;
 
             public volatile bool IsBusy;
             public volatile bool ShouldStop;
@@ -257,12 +258,12 @@ namespace VASnippetEditor
 
                   if (!ShouldStop)
                   {
-                     m_parent.m_editor.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
+                     m_editor.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
                         {
                            m_parent.m_segments = m_segments;
                            m_parent.m_segments_hash = m_str.GetHashCode();
 
-                           TextView textView = m_parent.m_editor.TextArea.TextView;
+                           TextView textView = m_editor.TextArea.TextView;
 
                            try
                            {
@@ -291,6 +292,7 @@ namespace VASnippetEditor
             {
                m_filter       = filter;
                m_parent       = parent;
+               m_editor       = m_parent.m_editor;
                m_str          = m_parent.m_editor.Text;
                m_thread       = new Thread(new ThreadStart(this.DoWork));
 

@@ -48,8 +48,9 @@ namespace VASnippetEditor {
             lock (m_mutex) {
                 m_timer.Stop();
                 if (m_action != null) {
-                    m_action();
+                    Action action = m_action;
                     m_action = null;
+                    action();
                 }
             }
         }

@@ -98,7 +98,7 @@ namespace VASnippetEditor
                     {
                         c.Exec();
                         e.Handled = true;
-                        break;
+                        return;
                     }
                 }
             }

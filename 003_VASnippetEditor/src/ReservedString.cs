@@ -124,7 +124,7 @@ namespace VASnippetEditor
                             }
                             else
                             {
-                                m_keywords.Add($"${trimmedName}_{Enum.GetName(type, casing)}$");
+                                m_keywords.Add($"${trimmedName}_{(casing == Casing.pascal ? nameof(Casing.pascal) : Enum.GetName(type, casing))}$");
                             }
                         }
                     }

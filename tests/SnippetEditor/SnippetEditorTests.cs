@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Windows.Threading;
 using VASnippetEditor;
 using Xunit;
 
@@ -50,6 +51,18 @@ namespace Tests.SnippetEditor
             Assert.Equal("File base in UPPERCASE", rs.Descriptions[1]);
             Assert.True(ReservedString.IsReservedString("$YEAR$"));
             Assert.False(ReservedString.IsReservedString("$YEAR_UPPER$"));
+        }
+
+        [Fact]
+        public void DelayedActionMayScheduleAFollowUp()
+        {
+            var frame = new DispatcherFrame();
+            new DispatcherTimer(TimeSpan.FromSeconds(2), DispatcherPriority.Normal, (s, e) => frame.Continue = false, Dispatcher.CurrentDispatcher).Start();
+            var delayed = new DelayedInvoke();
+            bool follow_up = false;
+            delayed.BeginAction(1, () => delayed.BeginAction(1, () => { follow_up = true; frame.Continue = false; }));
+            Dispatcher.PushFrame(frame);
+            Assert.True(follow_up);
         }
 
         [Fact]

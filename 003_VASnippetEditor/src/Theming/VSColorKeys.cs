@@ -39,7 +39,7 @@ namespace VASnippetEditor.Theming
                 // Check if key already exists in resource dictionary
                 string rscKey = "Va" + catAbbr + "Color" + (foreground ? "Fg_" : "Bg_") + name;
                 if (Loader.Resources.Contains(rscKey))
-                    return rscKey;
+                    return Loader.Resources[rscKey] != null ? rscKey : null;
 
                 var uiShell = Loader.UIShell as IVsUIShell5;
                 if (uiShell != null)
