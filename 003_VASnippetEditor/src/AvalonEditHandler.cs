@@ -242,8 +242,6 @@ namespace VASnippetEditor
 
             private void DoWork()
             {
-               IsBusy = true;
-
                try
                {
                   m_segments = new List<MatchSegment>();

@@ -1608,7 +1608,6 @@ namespace VASnippetEditor
 
             void DoWork()
             {
-                is_busy = true;
                 try
                 {
                     var ph = Placeholder.FindDollarEnclosed(code, 0,
