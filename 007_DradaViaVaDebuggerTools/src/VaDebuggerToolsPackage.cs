@@ -3,7 +3,7 @@
  * functions are stepped over, and opens four tool windows from menu commands. Debugger mode
  * changes and debug engine events call TrySkipAdd, which reads the top native stack frame and
  * queues a merge into the shared history and skip lists (the static FuncDesc.list and
- * SkipEntry.list, seen through z). Every skip change goes through update_skips, which refreshes
+ * SkipEntry.list, seen through config). Every skip change goes through update_skips, which refreshes
  * the views, saves the rules and resends them through activateStepFilter. Rules are stored as XML:
  * global rules and default-rule states in one per-user file, local rules in a per-solution file,
  * and view settings in a third file. solution_config_file_loading must run before a save, because
@@ -196,7 +196,7 @@ namespace DradaVia.VaDebuggerTools
         /////////////////////////////////////////////////////////////////////////////
         // Properties
 
-        public readonly configdata z = new configdata();
+        public readonly configdata config = new configdata();
         /// <summary>
         /// Display text written to FuncDesc.last_action. LOCKED_TrySkipAdd looks up
         /// actions[reason], so every StepAction value needs an entry. A missing key would throw
@@ -734,7 +734,7 @@ namespace DradaVia.VaDebuggerTools
 
             // show_all is the inverse of only_add_step_into_events_button. With the button
             // checked, breakpoints, exceptions, other steps and "unknown" completions are ignored.
-            if (!z.show_all && reason != StepAction.step_into)
+            if (!config.show_all && reason != StepAction.step_into)
                 return false;
 
             #region vanilla thread
@@ -973,9 +973,9 @@ namespace DradaVia.VaDebuggerTools
             invoke(stepFilterControl, delegate ()
             {
                 bool skips_changed = false;
-                // find_skip matches key(), meaning full_func_name, against every entry in z.skips,
+                // find_skip matches key(), meaning full_func_name, against every entry in config.skips,
                 // including default rows whose key is the bulleted name.
-                SkipEntry skip = z.find_skip(asig.full_func_name);
+                SkipEntry skip = config.find_skip(asig.full_func_name);
                 if (skip == null)
                     skip = asig.se;
                 else
@@ -984,7 +984,7 @@ namespace DradaVia.VaDebuggerTools
                 bool history_changed = false;
                 // Only exact full-name matches are used, so "ns::f" and "ns::f(int)" get separate
                 // rows.
-                FuncDesc entry = z.find_last_bug_at(asig.full_func_name, false);
+                FuncDesc entry = config.find_last_bug_at(asig.full_func_name, false);
                 if (entry == null)
                 {
                     entry = asig;
@@ -996,7 +996,7 @@ namespace DradaVia.VaDebuggerTools
                     // The existing row is moved rather than replaced. It keeps its own se and
                     // therefore its file and line, while copy brings over only the timing fields
                     // of this hit.
-                    z.history.Remove(entry);
+                    config.history.Remove(entry);
                     history_changed |= entry.copy(asig);
                     // Always true, so even a repeated hit refreshes the view and moves the
                     // selection to the top row.
@@ -1004,14 +1004,14 @@ namespace DradaVia.VaDebuggerTools
                 }
                 // Insertion at index 0 keeps history newest-first, which is also the order
                 // find_last_bug_at relies on to return the most recent match.
-                z.history.Insert(0, entry);
+                config.history.Insert(0, entry);
 
                 if (history_changed)
                 {
                     update_history();
                     // Selecting the entry in the default view makes any list bound to that view
                     // highlight the function just recorded.
-                    var dv = CollectionViewSource.GetDefaultView(z.history);
+                    var dv = CollectionViewSource.GetDefaultView(config.history);
                     if (dv != null)
                         dv.MoveCurrentTo(entry);
                 }
@@ -1035,7 +1035,7 @@ namespace DradaVia.VaDebuggerTools
         /// </summary>
         private void update_history()
         {
-            var dv = CollectionViewSource.GetDefaultView(z.history);
+            var dv = CollectionViewSource.GetDefaultView(config.history);
             if (dv != null)
                 dv.Refresh();
         }
@@ -1047,7 +1047,7 @@ namespace DradaVia.VaDebuggerTools
         /// </summary>
         private void update_skips(bool do_filter = true)
         {
-            var dv = CollectionViewSource.GetDefaultView(z.skips);
+            var dv = CollectionViewSource.GetDefaultView(config.skips);
             if (dv != null)
                 dv.Refresh();
             // Saving does nothing unless the service is present and reports the filter enabled.
@@ -1101,7 +1101,7 @@ namespace DradaVia.VaDebuggerTools
         }
 
         /// <summary>
-        /// Saves the rules, then pushes values from z into the bound menu items and panels.
+        /// Saves the rules, then pushes values from config into the bound menu items and panels.
         /// configdata raises no change notifications, so UpdateTarget is how the UI picks up values
         /// replaced by load. Each GetBindingExpression call needs that binding to exist on the
         /// named element.
@@ -1156,10 +1156,10 @@ namespace DradaVia.VaDebuggerTools
         /// </summary>
         private void add_skip_from_history(FuncDesc fd, bool enable)
         {
-            if (z.find_skip(fd.full_func_name) == null)
+            if (config.find_skip(fd.full_func_name) == null)
             {
-                fd.se.all_templates = z.all_templates;
-                z.skips.Add(fd.se);
+                fd.se.all_templates = config.all_templates;
+                config.skips.Add(fd.se);
                 update_history();
             }
             update_skips(true);
@@ -1361,10 +1361,10 @@ namespace DradaVia.VaDebuggerTools
                     skip.skip_enabled = enable;
                     // "&" here is a non-short-circuit boolean AND, so from_history and enable are
                     // both evaluated. The rule check only runs for history rows being enabled.
-                    if (from_history & enable && z.find_skip(fd.full_func_name) == null)
+                    if (from_history & enable && config.find_skip(fd.full_func_name) == null)
                     {
-                        skip.all_templates = z.all_templates;
-                        z.skips.Add(skip);
+                        skip.all_templates = config.all_templates;
+                        config.skips.Add(skip);
                     }
                 }
             }
@@ -1439,7 +1439,7 @@ namespace DradaVia.VaDebuggerTools
         /// </summary>
         void clear_history_now()
         {
-            z.history.Clear();
+            config.history.Clear();
 
             update_history();
             refreshStepFilterControl();
@@ -1498,7 +1498,7 @@ namespace DradaVia.VaDebuggerTools
                     q2.skip_global = false;
                     q2.skip_enabled = false;
 
-                    z.skips.Remove(q2);
+                    config.skips.Remove(q2);
                 }
 
                 update_skips();
@@ -1568,13 +1568,13 @@ namespace DradaVia.VaDebuggerTools
             // Defaults never set all_templates, so they are always sent in the first pass.
             foreach (var all_templates in new[] { false, true })
             {
-                foreach (var source in new[] { new { skips = (IList<SkipEntry>)z.skips, is_default = false }, new { skips = (IList<SkipEntry>)SkipEntry.defaults_list, is_default = true } })
+                foreach (var source in new[] { new { skips = (IList<SkipEntry>)config.skips, is_default = false }, new { skips = (IList<SkipEntry>)SkipEntry.defaults_list, is_default = true } })
                 {
                     foreach (var q in source.skips)
                     {
                         if (all_templates == q.all_templates && source.is_default == q.is_default)
                         {
-                            // Default rows copied into z.skips by set_default_skips fail the
+                            // Default rows copied into config.skips by set_default_skips fail the
                             // is_default check against the first source, so each default is sent
                             // only once, from defaults_list.
                             if (!q.is_default || q.skip_enabled)
@@ -1660,16 +1660,16 @@ namespace DradaVia.VaDebuggerTools
         public void saveStepFilterState(bool save_skips = false, bool save_settings = false)
         {
             if (get_va(false) != null && get_va(true).StepFilterIsEnabled() != 0)
-                z.save(save_skips, save_settings);
+                config.save(save_skips, save_settings);
         }
 
         /// <summary>
         /// Loads first, so the optional refresh and the unconditional resend both use the reloaded
-        /// z. activateStepFilter returns early when the service is missing.
+        /// config. activateStepFilter returns early when the service is missing.
         /// </summary>
         public void loadStepFilterState(bool refresh_control, bool load_skips, bool load_settings)
         {
-            z.load(load_skips, load_settings);
+            config.load(load_skips, load_settings);
             if (refresh_control)
                 refreshStepFilterControl();
             activateStepFilter();
@@ -1993,16 +1993,16 @@ namespace DradaVia.VaDebuggerTools
         }
 
         /// <summary>
-        /// Adds or removes the default rows in z.skips according to show_default_skips. It
+        /// Adds or removes the default rows in config.skips according to show_default_skips. It
         /// refreshes without resending filters, which is enough because activateStepFilter always
         /// sends defaults from defaults_list. It then writes the settings file.
         /// </summary>
         private void StepFilterControlDefaults(object sender, RoutedEventArgs e)
         {
-            if (z.show_default_skips)
-                z.set_default_skips();
+            if (config.show_default_skips)
+                config.set_default_skips();
             else
-                z.remove_default_skips();
+                config.remove_default_skips();
 
             update_skips(false);
             saveStepFilterState(false, true);
@@ -2178,7 +2178,7 @@ namespace DradaVia.VaDebuggerTools
             }
             /// <summary>
             /// Matches key(), meaning full_func_name or else func_name, against every entry in
-            /// z.skips. A default row can only match its bulleted "•  name" key.
+            /// config.skips. A default row can only match its bulleted "•  name" key.
             /// </summary>
             public SkipEntry find_skip(string key)
             {
@@ -2187,7 +2187,7 @@ namespace DradaVia.VaDebuggerTools
             }
             /// <summary>
             /// Looks up built-in rules by key in defaults_list, whether or not they are currently
-            /// shown in z.skips.
+            /// shown in config.skips.
             /// </summary>
             public SkipEntry find_default_skip(string key)
             {
@@ -2206,7 +2206,7 @@ namespace DradaVia.VaDebuggerTools
                 {
                     ObservableCollection<SkipEntry> global_skips = new ObservableCollection<SkipEntry>();
                     ObservableCollection<SkipEntry> local_skips = new ObservableCollection<SkipEntry>();
-                    // Default rows in z.skips are skipped here because the full defaults_list is
+                    // Default rows in config.skips are skipped here because the full defaults_list is
                     // already written to the global file.
                     foreach (SkipEntry q in skips)
                     {
@@ -2453,7 +2453,7 @@ namespace DradaVia.VaDebuggerTools
                     me.update_skips(false);
                 }
 
-                // Settings are copied one by one into this instance, since z is readonly and
+                // Settings are copied one by one into this instance, since config is readonly and
                 // cannot be replaced. A saved sort column is applied only when it is non-empty.
                 if (load_settings)
                 {
@@ -2661,7 +2661,7 @@ namespace DradaVia.VaDebuggerTools
                     package.solution_loaded = false;
                 if (package.stepFilterControl != null)
                     package.stepFilterControl.set_solution_loaded(package.solution_loaded);
-                package.z.history.Clear();
+                package.config.history.Clear();
                 package.update_history();
                 package.loadStepFilterState(true, true, false);
             }
@@ -2681,7 +2681,7 @@ namespace DradaVia.VaDebuggerTools
             public DebuggerEventsListener(VaDebuggerToolsPackage package)
             {
                 this.package = package;
-                this.config = package.z;
+                this.config = package.config;
             }
 
             public int OnModeChange(DBGMODE dbgmodeNew)

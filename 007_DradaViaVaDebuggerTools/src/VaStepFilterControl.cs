@@ -42,7 +42,7 @@ namespace DradaVia.VaDebuggerTools {
         public VaStepFilterControl(VaDebuggerToolsPackage package, VaStepFilterToolWindow toolwindow) {
             this.package = package;
             this.toolwindow = toolwindow;
-            this.config = package.z;
+            this.config = package.config;
 
             AutoClearClick += (object s, RoutedEventArgs e) => {
                 if (initialization_finished) {

@@ -30,7 +30,7 @@ namespace Tests.DebuggerTools
             using (var values = Registry.CurrentUser.OpenSubKey(@"Software\TelvoVan", true))
                 foreach (var name in new[] { "UserRoamingDataDir", "UserDataDir" })
                     values.DeleteValue(name, false);
-            package.z.skips.Clear();
+            package.config.skips.Clear();
             if (Directory.Exists(dir))
                 Directory.Delete(dir, true);
         }
@@ -38,21 +38,21 @@ namespace Tests.DebuggerTools
         [Fact]
         public void SettingsAreSavedAndLoadedBackOnlyWhileTheFilterIsOn()
         {
-            package.z.auto_clear = false;
-            package.z.skips_sort_column = "File";
-            package.z.history_column_widths["Time"] = 42;
+            package.config.auto_clear = false;
+            package.config.skips_sort_column = "File";
+            package.config.history_column_widths["Time"] = 42;
             package.saveStepFilterState(false, true);
 
-            package.z.auto_clear = true;
-            package.z.skips_sort_column = "Function";
-            package.z.history_column_widths = null;
+            package.config.auto_clear = true;
+            package.config.skips_sort_column = "Function";
+            package.config.history_column_widths = null;
             core.step_filter_enabled = 0;
             package.saveStepFilterState(false, true);   // the core reports the filter off: nothing written
             package.loadStepFilterState(false, false, true);
 
-            Assert.False(package.z.auto_clear);
-            Assert.Equal("File", package.z.skips_sort_column);
-            Assert.Equal(42, package.z.history_column_widths["Time"]);
+            Assert.False(package.config.auto_clear);
+            Assert.Equal("File", package.config.skips_sort_column);
+            Assert.Equal(42, package.config.history_column_widths["Time"]);
             Assert.True(File.Exists(Path.Combine(dir, "roaming", "DebuggerTools", "config.vadbg")));
         }
 
@@ -63,9 +63,9 @@ namespace Tests.DebuggerTools
             off_default.skip_enabled = false;
             try
             {
-                package.z.skips.Add(new SkipEntry { full_func_name = "A<int>::f", all_templates = true, skip_enabled = true, language = "C++" });
-                package.z.skips.Add(new SkipEntry { full_func_name = "B::operator[]", skip_enabled = false, language = "C++" });
-                package.z.set_default_skips();   // shown defaults are pushed once, from the defaults
+                package.config.skips.Add(new SkipEntry { full_func_name = "A<int>::f", all_templates = true, skip_enabled = true, language = "C++" });
+                package.config.skips.Add(new SkipEntry { full_func_name = "B::operator[]", skip_enabled = false, language = "C++" });
+                package.config.set_default_skips();   // shown defaults are pushed once, from the defaults
                 package.activateStepFilter();
             }
             finally
