@@ -150,13 +150,13 @@ namespace DradaVia.VaDebuggerTools
         /// Command that opens the step filter window. get_va enables it once the native service has
         /// loaded.
         /// </summary>
-        private MenuCommand menuCommandA;
+        private MenuCommand stepFilterCommand;
         /// <summary>
         /// Command that opens the Spot The Symbol window. It is enabled in break mode and disabled
         /// in run and design mode by DebuggerEventsListener.OnModeChange, unless STSControl.me
         /// exists.
         /// </summary>
-        internal MenuCommand menuCommandB;
+        internal MenuCommand spotTheSymbolCommand;
 
         /// <summary>
         /// P/Invoke to the factory exported by VAX.interop.dll, which returns the service as a COM
@@ -487,8 +487,8 @@ namespace DradaVia.VaDebuggerTools
 
             #region release interfaces
 
-            menuCommandA = null;
-            menuCommandB = null;
+            stepFilterCommand = null;
+            spotTheSymbolCommand = null;
 
             // Actions run before any service is unadvised, so they can still use serviceDebugger,
             // solution_manager and va.
@@ -1600,8 +1600,8 @@ namespace DradaVia.VaDebuggerTools
                     va = VaDebuggerToolService();
                     if (va != null)
                     {
-                        if (menuCommandA != null)
-                            menuCommandA.Enabled = true;
+                        if (stepFilterCommand != null)
+                            stepFilterCommand.Enabled = true;
                         // Only the call that actually creates the service can notify. Callers that
                         // pass false first make later get_va(true) calls unable to notify.
                         if (notify)
@@ -1803,7 +1803,7 @@ namespace DradaVia.VaDebuggerTools
 
         /// <summary>
         /// Registers commands 257 to 260 in guidDebugToolsCmdSet. Each ID must match its .vsct
-        /// entry. menuCommandA starts in its default state until get_va enables it. The Spot The
+        /// entry. stepFilterCommand starts in its default state until get_va enables it. The Spot The
         /// Symbol command starts enabled only if the debugger is already in break mode.
         /// </summary>
         private void do_other_initialization()
@@ -1813,21 +1813,21 @@ namespace DradaVia.VaDebuggerTools
             if (null != mcs)
             {
                 // Create the command for the menu item.
-                CommandID menuCommandID = new CommandID(GuidList.guidDebugToolsCmdSet, 257);
-                menuCommandA = new MenuCommand(StepFilterWindow, menuCommandID);
-                mcs.AddCommand(menuCommandA);
+                CommandID menuCommandID = new CommandID(GuidList.guidDebugToolsCmdSet, (int)PkgCmdIDList.cmdidDebugStepFilterToolWindow);
+                stepFilterCommand = new MenuCommand(StepFilterWindow, menuCommandID);
+                mcs.AddCommand(stepFilterCommand);
 
                 menuCommandID = new CommandID(GuidList.guidDebugToolsCmdSet, 258);
-                this.menuCommandB = new MenuCommand(SpotTheSymbolWindow, menuCommandID);
+                this.spotTheSymbolCommand = new MenuCommand(SpotTheSymbolWindow, menuCommandID);
 
                 // Checks whether the debugger is already in break mode when the package loads,
                 // since the first OnModeChange may not arrive until the mode changes again.
-                bool is_deb = false;
+                bool in_break_mode = false;
                 try
                 {
                     DTE dte2 = GetGlobalService(typeof(SDTE)) as DTE;
                     if (dte2 != null && dte2.Debugger != null && dte2.Debugger.CurrentMode == dbgDebugMode.dbgBreakMode)
-                        is_deb = true;
+                        in_break_mode = true;
                 }
                 catch (Exception)
                 {
@@ -1836,17 +1836,17 @@ namespace DradaVia.VaDebuggerTools
 
                 // From here on, OnModeChange keeps this command's enabled state in step with break
                 // mode.
-                menuCommandB.Enabled = is_deb;
-                menuCommandB.Visible = true;
-                mcs.AddCommand(menuCommandB);
+                spotTheSymbolCommand.Enabled = in_break_mode;
+                spotTheSymbolCommand.Visible = true;
+                mcs.AddCommand(spotTheSymbolCommand);
 
                 menuCommandID = new CommandID(GuidList.guidDebugToolsCmdSet, 259);
-                var menuCommandC = new MenuCommand(SymbolsExplorerWindow, menuCommandID);
-                mcs.AddCommand(menuCommandC);
+                var symbolsExplorerCommand = new MenuCommand(SymbolsExplorerWindow, menuCommandID);
+                mcs.AddCommand(symbolsExplorerCommand);
 
                 menuCommandID = new CommandID(GuidList.guidDebugToolsCmdSet, 260);
-                var menuCommandD = new MenuCommand(DebugTextAnalysisWindow, menuCommandID);
-                mcs.AddCommand(menuCommandD);
+                var debugTextAnalysisCommand = new MenuCommand(DebugTextAnalysisWindow, menuCommandID);
+                mcs.AddCommand(debugTextAnalysisCommand);
             }
 
             E2ManageDebugMenuItem();
@@ -2718,8 +2718,8 @@ namespace DradaVia.VaDebuggerTools
                         }
                         // The command is enabled only while STSControl.me is null and the service
                         // reports itself enabled. Otherwise its state is left unchanged.
-                        if (STSControl.me == null && me != null && me.get_va(true) != null && me.get_va(true).VaIsEnabled() != 0 && me.menuCommandB != null && !me.menuCommandB.Enabled)
-                            me.menuCommandB.Enabled = true;
+                        if (STSControl.me == null && me != null && me.get_va(true) != null && me.get_va(true).VaIsEnabled() != 0 && me.spotTheSymbolCommand != null && !me.spotTheSymbolCommand.Enabled)
+                            me.spotTheSymbolCommand.Enabled = true;
                         break;
                     case DBGMODE.DBGMODE_Run:
                         if (!package.disabled)
@@ -2739,16 +2739,16 @@ namespace DradaVia.VaDebuggerTools
                         }
                         // Leaving break mode disables the Spot The Symbol command again, unless
                         // STSControl.me exists.
-                        if (STSControl.me == null && me != null && me.menuCommandB != null && me.menuCommandB.Enabled)
-                            me.menuCommandB.Enabled = false;
+                        if (STSControl.me == null && me != null && me.spotTheSymbolCommand != null && me.spotTheSymbolCommand.Enabled)
+                            me.spotTheSymbolCommand.Enabled = false;
                         break;
                     // Returning to design mode ends the service's debug session, but only while
                     // the filter is enabled.
                     case DBGMODE.DBGMODE_Design:
                         if (package.get_va(true) != null && !package.disabled)
                             package.get_va(true).EndDebugSession();
-                        if (STSControl.me == null && me != null && me.menuCommandB != null)
-                            me.menuCommandB.Enabled = false;
+                        if (STSControl.me == null && me != null && me.spotTheSymbolCommand != null)
+                            me.spotTheSymbolCommand.Enabled = false;
                         break;
                 }
 
