@@ -72,7 +72,7 @@ namespace DradaVia.VaDebuggerTools
         /// Runs work once, ms milliseconds from now, on the dispatcher of dispatch; with no
         /// dispatch, on this thread's dispatcher when run_on_this_thread is set, else not at all.
         /// </summary>
-        public static void DelayWork2(DispatcherObject dispatch, int ms, ThreadStart work, bool run_on_this_thread)
+        public static void DelayWork(DispatcherObject dispatch, int ms, ThreadStart work, bool run_on_this_thread)
         {
             Dispatcher dispatcher = dispatch != null ? dispatch.Dispatcher : (run_on_this_thread ? Dispatcher.CurrentDispatcher : null);
             if (dispatcher == null)

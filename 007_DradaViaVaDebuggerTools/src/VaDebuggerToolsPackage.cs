@@ -1229,10 +1229,10 @@ namespace DradaVia.VaDebuggerTools
                             dte.ExecuteCommand("File.OpenFile", "\"" + file + "\"");
 
                             // The document lookup and caret move are handed to
-                            // Utilities.DelayWork2 with 200, instead of running straight after the
+                            // Utilities.DelayWork with 200, instead of running straight after the
                             // open command. If Documents.Item throws, the solution's project items
                             // are searched for the document instead.
-                            Utilities.DelayWork2(stepFilterControl, 200, delegate ()
+                            Utilities.DelayWork(stepFilterControl, 200, delegate ()
                             {
                                 Document ult = null;
                                 try
@@ -1454,7 +1454,7 @@ namespace DradaVia.VaDebuggerTools
         /// sender. Default rules are never deleted. Afterwards rules are saved and resent, and both
         /// lists are refreshed. Any exception abandons the operation silently.
         /// </summary>
-        void DeleteAtP(object sender, bool all_selected = false)
+        void delete_skips(object sender, bool all_selected = false)
         {
             List<SkipEntry> delzo = new List<SkipEntry>();
             try
@@ -1849,14 +1849,14 @@ namespace DradaVia.VaDebuggerTools
                 mcs.AddCommand(debugTextAnalysisCommand);
             }
 
-            E2ManageDebugMenuItem();
+            WatchDebugStepCommands();
         }
 
         /// <summary>
         /// Takes the DTE and its events and records the step commands of the Debug menu before
         /// they run; Dispose unsubscribes them through order_of_operations.
         /// </summary>
-        private void E2ManageDebugMenuItem()
+        private void WatchDebugStepCommands()
         {
             dte = GetService(typeof(SDTE)) as DTE;
             if (dte == null)
@@ -2010,12 +2010,12 @@ namespace DradaVia.VaDebuggerTools
 
         private void StepFilterControlDelete(object sender, RoutedEventArgs e)
         {
-            DeleteAtP(sender, false);
+            delete_skips(sender, false);
         }
 
         private void StepFilterControlDeleteSelected(object sender, RoutedEventArgs e)
         {
-            DeleteAtP(sender, true);
+            delete_skips(sender, true);
         }
 
         private void StepFilterControlClear(object sender, RoutedEventArgs e)
@@ -2251,7 +2251,7 @@ namespace DradaVia.VaDebuggerTools
                                     }
                                     // Encoding.Unicode writes UTF-16. load reads with the same
                                     // encoding and with byte-order-mark detection.
-                                    WriteOnlyIfChangedTextRox(x, s.ToString(), Encoding.Unicode);
+                                    WriteOnlyIfChangedText(x, s.ToString(), Encoding.Unicode);
                                 }
                                 else
                                     File.Delete(target.file);
@@ -2276,7 +2276,7 @@ namespace DradaVia.VaDebuggerTools
                             DataContractSerializer ser = new DataContractSerializer(typeof(configdata));
                             ser.WriteObject(x2, this);
                         }
-                        WriteOnlyIfChangedTextRox(me.config_file, s.ToString(), Encoding.Unicode);
+                        WriteOnlyIfChangedText(me.config_file, s.ToString(), Encoding.Unicode);
                     }
                     catch (Exception)
                     {
@@ -2291,7 +2291,7 @@ namespace DradaVia.VaDebuggerTools
             /// contains "\.va\", it marks that .va folder hidden. Example: creating
             /// C:\src\.va\shared hides C:\src\.va.
             /// </summary>
-            private static void WriteOnlyIfChangedTextRox(string filename, string content, Encoding encoding)
+            private static void WriteOnlyIfChangedText(string filename, string content, Encoding encoding)
             {
                 string dir = Path.GetDirectoryName(filename);
                 if (!Directory.Exists(dir))
