@@ -1201,7 +1201,7 @@ namespace DradaVia.VaDebuggerTools
                 {
                     string file = null;
                     // A line_number of 0 means no line is known, and the caret is then not moved.
-                    uint filecap = q2.line_number;
+                    uint line = q2.line_number;
                     try
                     {
                         // is_relative_filename is true only for local rules with a solution loaded
@@ -1234,22 +1234,22 @@ namespace DradaVia.VaDebuggerTools
                             // are searched for the document instead.
                             Utilities.DelayWork(stepFilterControl, 200, delegate ()
                             {
-                                Document ult = null;
+                                Document document = null;
                                 try
                                 {
-                                    ult = dte.Documents.Item(file);
+                                    document = dte.Documents.Item(file);
                                 }
                                 catch (Exception)
                                 {
                                     // slower failsafe version that we might need for docs like ".rc"
-                                    ult = dte.Solution?.FindProjectItem(file)?.Document;
+                                    document = dte.Solution?.FindProjectItem(file)?.Document;
                                 }
-                                ult.Activate();
-                                if (filecap > 0)
+                                document.Activate();
+                                if (line > 0)
                                 {
-                                    var ts = ult.Selection as TextSelection;
+                                    var ts = document.Selection as TextSelection;
                                     if (ts != null)
-                                        ts.MoveToLineAndOffset((int)filecap, 1, false);
+                                        ts.MoveToLineAndOffset((int)line, 1, false);
                                 }
                             }, true);
                         }
@@ -1456,7 +1456,7 @@ namespace DradaVia.VaDebuggerTools
         /// </summary>
         void delete_skips(object sender, bool all_selected = false)
         {
-            List<SkipEntry> delzo = new List<SkipEntry>();
+            List<SkipEntry> to_delete = new List<SkipEntry>();
             try
             {
                 if (all_selected)
@@ -1467,7 +1467,7 @@ namespace DradaVia.VaDebuggerTools
                     {
                         if (el.is_default)
                             continue;
-                        delzo.Add(el);
+                        to_delete.Add(el);
                     }
                 }
                 else
@@ -1486,12 +1486,12 @@ namespace DradaVia.VaDebuggerTools
                             // show_default_skips setting.
                             if (!q2.is_default)
                             {
-                                delzo.Add(q2);
+                                to_delete.Add(q2);
                             }
                         }
                     }
                 }
-                foreach (var q2 in delzo)
+                foreach (var q2 in to_delete)
                 {
                     // History rows may still reference this SkipEntry. Clearing both flags before
                     // removal makes those rows show a disabled local function.
@@ -1518,14 +1518,13 @@ namespace DradaVia.VaDebuggerTools
         /// </summary>
         void open_add_menu(object sender, RoutedEventArgs e)
         {
-            // This local me hides the static me property for the rest of the method.
-            Button me = (Button)sender;
-            me.ContextMenu.IsEnabled = true;
-            me.ContextMenu.PlacementTarget = me;
-            me.ContextMenu.Placement = PlacementMode.Bottom;
-            me.ContextMenu.IsOpen = true;
+            Button button = (Button)sender;
+            button.ContextMenu.IsEnabled = true;
+            button.ContextMenu.PlacementTarget = button;
+            button.ContextMenu.Placement = PlacementMode.Bottom;
+            button.ContextMenu.IsOpen = true;
 
-            ItemsPresenter ip = Utilities.FindChild<ItemsPresenter>(me.ContextMenu, null);
+            ItemsPresenter ip = Utilities.FindChild<ItemsPresenter>(button.ContextMenu, null);
             if (ip != null)
             {
                 Grid g = ip.Parent as Grid;
@@ -1560,11 +1559,11 @@ namespace DradaVia.VaDebuggerTools
         /// </summary>
         public void activateStepFilter()
         {
-            var x = get_va(true);
+            var service = get_va(true);
             if (x == null)
                 return;
 
-            x.BeginUpdateStepFilter();
+            service.BeginUpdateStepFilter();
             // Defaults never set all_templates, so they are always sent in the first pass.
             foreach (var all_templates in new[] { false, true })
             {
@@ -1578,12 +1577,12 @@ namespace DradaVia.VaDebuggerTools
                             // is_default check against the first source, so each default is sent
                             // only once, from defaults_list.
                             if (!q.is_default || q.skip_enabled)
-                                x.AddStepFilter(q.language, q.filter, q.skip_enabled ? 1 : 0);
+                                service.AddStepFilter(q.language, q.filter, q.skip_enabled ? 1 : 0);
                         }
                     }
                 }
             }
-            x.EndUpdateStepFilter();
+            service.EndUpdateStepFilter();
         }
 
         /// <summary>
@@ -2237,7 +2236,7 @@ namespace DradaVia.VaDebuggerTools
                                 {
                                     var x = target.file;
 
-                                    serialized_skips rensoo = new serialized_skips()
+                                    serialized_skips serialized = new serialized_skips()
                                     {
                                         skips = target.skips,
                                         default_skips = target.default_skips
@@ -2247,7 +2246,7 @@ namespace DradaVia.VaDebuggerTools
                                     using (XmlWriter x2 = XmlWriter.Create(s, new XmlWriterSettings() { Indent = true, OmitXmlDeclaration = true }))
                                     {
                                         DataContractSerializer ser = new DataContractSerializer(typeof(serialized_skips));
-                                        ser.WriteObject(x2, rensoo);
+                                        ser.WriteObject(x2, serialized);
                                     }
                                     // Encoding.Unicode writes UTF-16. load reads with the same
                                     // encoding and with byte-order-mark detection.
@@ -2437,9 +2436,9 @@ namespace DradaVia.VaDebuggerTools
                     // default_skips.
                     foreach (var e in saved_defaults)
                     {
-                        var we = find_default_skip(e.key());
-                        if (we != null)
-                            we.skip_enabled = e.skip_enabled;
+                        var default_entry = find_default_skip(e.key());
+                        if (default_entry != null)
+                            default_entry.skip_enabled = e.skip_enabled;
                     }
 
                     if (show_default_skips)
@@ -2532,9 +2531,9 @@ namespace DradaVia.VaDebuggerTools
             /// </summary>
             internal void remove_default_skips()
             {
-                SkipEntry individ;
-                while (null != (individ = skips.FirstOrDefault(s => s.is_default)))
-                    skips.Remove(individ);
+                SkipEntry default_row;
+                while (null != (default_row = skips.FirstOrDefault(s => s.is_default)))
+                    skips.Remove(default_row);
             }
 
             /// <summary>
@@ -2875,12 +2874,12 @@ namespace DradaVia.VaDebuggerTools
                                 // discards older ones. Example: step_over at 0 s and step_into at
                                 // 1 s, completing at 2 s, records "step into". A single command at
                                 // 0 s completing at 31 s records "unknown".
-                                var plast = package.last_event.Last();
+                                var latest = package.last_event.Last();
                                 package.last_event.Clear();
-                                if (DateTime.UtcNow - plast.Key >= package.late_add_time)
+                                if (DateTime.UtcNow - latest.Key >= package.late_add_time)
                                     my_event = StepAction.unknown;
                                 else
-                                    my_event = plast.Value;
+                                    my_event = latest.Value;
                             }
                             else
                             {
