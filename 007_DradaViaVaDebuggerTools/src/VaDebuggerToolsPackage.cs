@@ -1560,7 +1560,7 @@ namespace DradaVia.VaDebuggerTools
         public void activateStepFilter()
         {
             var service = get_va(true);
-            if (x == null)
+            if (service == null)
                 return;
 
             service.BeginUpdateStepFilter();
