@@ -141,9 +141,8 @@ namespace DradaVia.VaDebuggerTools
                     pha = HorizontalAlignment.Left;
                 }
 
-                var ha = child;
                 HorizontalAlignment actual_hor_alignment = (pha == null) ? HorizontalContentAlignment : pha ?? default(HorizontalAlignment);
-                var feChild = ha as FrameworkElement;
+                var feChild = child as FrameworkElement;
                 if (feChild != null)
                 {
                     // For framework elements their own HorizontalAlignment wins over the panel's

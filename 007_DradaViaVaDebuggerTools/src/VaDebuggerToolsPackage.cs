@@ -562,7 +562,7 @@ namespace DradaVia.VaDebuggerTools
             {
                 if (stepFilterToolWindow == null)
                     return null;
-                return (stepFilterToolWindow as VaStepFilterToolWindow).Content as VaStepFilterControl;
+                return stepFilterToolWindow.Content as VaStepFilterControl;
             }
         }
 
@@ -2234,8 +2234,6 @@ namespace DradaVia.VaDebuggerTools
                                 // to zero entries and be removed.
                                 if (target.skips.Count + (target.default_skips != null ? target.default_skips.Count : 0) > 0)
                                 {
-                                    var x = target.file;
-
                                     serialized_skips serialized = new serialized_skips()
                                     {
                                         skips = target.skips,
@@ -2250,7 +2248,7 @@ namespace DradaVia.VaDebuggerTools
                                     }
                                     // Encoding.Unicode writes UTF-16. load reads with the same
                                     // encoding and with byte-order-mark detection.
-                                    WriteOnlyIfChangedText(x, s.ToString(), Encoding.Unicode);
+                                    WriteOnlyIfChangedText(target.file, s.ToString(), Encoding.Unicode);
                                 }
                                 else
                                     File.Delete(target.file);
@@ -3288,16 +3286,15 @@ namespace DradaVia.VaDebuggerTools
                         case '>':
                             if (--depth == 0)
                             {
-                                string args = replacement;
                                 // start points at the "<" that raised depth to 1. Removing the i -
                                 // start - 1 characters between the brackets and inserting the
                                 // replacement keeps both brackets.
                                 name = name.Remove(start + 1, i - start - 1);
-                                name = name.Insert(start + 1, args);
-                                // After the insert, start + 1 + args.Length is the index of the
+                                name = name.Insert(start + 1, replacement);
+                                // After the insert, start + 1 + replacement.Length is the index of the
                                 // matching ">". The loop's i++ then continues from the character
                                 // after it.
-                                i = start + 1 + args.Length;
+                                i = start + 1 + replacement.Length;
                             }
                             break;
                     }

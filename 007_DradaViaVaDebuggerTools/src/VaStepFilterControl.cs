@@ -317,7 +317,6 @@ namespace DradaVia.VaDebuggerTools {
 
         public void set_solution_loaded(bool solution_loaded) {
             if (this.solution_loaded == solution_loaded) { return; }
-            var gv = (GridView)this.skip_list.View;
             if (this.solution_loaded) {
                 this.history_list.IsEnabled = false;
             } else {
