@@ -247,14 +247,14 @@ namespace DradaVia.VisualAssist.SolutionWorkspace
 
         private async Task<IEnumerable<string>> GetProjectsInSolutionAsync(IIndexWorkspaceService idxWorkspaceService, string solutionFilePath)
         {
-            // The string in FileReferenceKinds, 3 here and 1 in GetFilesInProjectAsync, is the
-            // only thing that makes these two queries differ.
+            // The reference type, ProjectReference here and Source in GetFilesInProjectAsync, is
+            // the only thing that makes these two queries differ.
             IEnumerable<FileReferenceResult>? fileRefResults = await idxWorkspaceService.GetFileReferencesAsync(solutionFilePath, // workspace-relative if rooted (1st char is '\')
                                                                                       false, // exactMatch
                                                                                       default, // CancellationToken
                                                                                       null, // fileName
                                                                                       null, // extension
-                                                                                      new int[] { 3 });   // FileReferenceKinds
+                                                                                      new int[] { (int)FileReferenceInfoType.ProjectReference });   // referenceTypes
 
             if (fileRefResults is null)
             {
@@ -272,7 +272,7 @@ namespace DradaVia.VisualAssist.SolutionWorkspace
                                                                                       default, // CancellationToken
                                                                                       null, // fileName
                                                                                       null, // extension
-                                                                                      new int[] { 1 });   // FileReferenceKinds
+                                                                                      new int[] { (int)FileReferenceInfoType.Source });   // referenceTypes
 
             if (fileRefResults is null)
             {

@@ -46,11 +46,11 @@ public class SolutionWorkspaceTests
         var state = IndexWorkspaceState.FileScanning;
         idx.Setup(i => i.State).Returns(() => state);
         // The solution query repeats project a (as for "All Configurations"): it is listed once.
-        idx.Setup(i => i.GetFileReferencesAsync("x.sln", false, default, null, null, It.Is<int[]>(k => k.Single() == 3)))
+        idx.Setup(i => i.GetFileReferencesAsync("x.sln", false, default, null, null, It.Is<int[]>(k => k.Single() == (int)FileReferenceInfoType.ProjectReference)))
             .Returns(Refs(@"a\a.vcxproj", @"a\a.vcxproj", @"b\b.vcxproj"));
-        idx.Setup(i => i.GetFileReferencesAsync(@"a\a.vcxproj", false, default, null, null, It.Is<int[]>(k => k.Single() == 1)))
+        idx.Setup(i => i.GetFileReferencesAsync(@"a\a.vcxproj", false, default, null, null, It.Is<int[]>(k => k.Single() == (int)FileReferenceInfoType.Source)))
             .Returns(Refs(@"a\a.cpp", @"a\a.h"));
-        idx.Setup(i => i.GetFileReferencesAsync(@"b\b.vcxproj", false, default, null, null, It.Is<int[]>(k => k.Single() == 1)))
+        idx.Setup(i => i.GetFileReferencesAsync(@"b\b.vcxproj", false, default, null, null, It.Is<int[]>(k => k.Single() == (int)FileReferenceInfoType.Source)))
             .Returns(Refs(@"b\b.cpp"));
         var ws = new Mock<IWorkspace>();
         ws.Setup(w => w.GetService(typeof(IIndexWorkspaceService))).Returns(idx.Object);
