@@ -250,10 +250,10 @@ namespace DradaVia.VisualAssist.SolutionWorkspace
             // The reference type, ProjectReference here and Source in GetFilesInProjectAsync, is
             // the only thing that makes these two queries differ.
             IEnumerable<FileReferenceResult>? fileRefResults = await idxWorkspaceService.GetFileReferencesAsync(solutionFilePath, // workspace-relative if rooted (1st char is '\')
-                                                                                      false, // exactMatch
+                                                                                      false, // refreshOption
                                                                                       default, // CancellationToken
-                                                                                      null, // fileName
-                                                                                      null, // extension
+                                                                                      null, // target
+                                                                                      null, // context
                                                                                       new int[] { (int)FileReferenceInfoType.ProjectReference });   // referenceTypes
 
             if (fileRefResults is null)
@@ -268,10 +268,10 @@ namespace DradaVia.VisualAssist.SolutionWorkspace
         private async Task<IEnumerable<string>> GetFilesInProjectAsync(IIndexWorkspaceService idxWorkspaceService, string projectFilePath)
         {
             IEnumerable<FileReferenceResult> fileRefResults = await idxWorkspaceService.GetFileReferencesAsync(projectFilePath, // workspace-relative if rooted (1st char is '\')
-                                                                                      false, // exactMatch
+                                                                                      false, // refreshOption
                                                                                       default, // CancellationToken
-                                                                                      null, // fileName
-                                                                                      null, // extension
+                                                                                      null, // target
+                                                                                      null, // context
                                                                                       new int[] { (int)FileReferenceInfoType.Source });   // referenceTypes
 
             if (fileRefResults is null)
