@@ -20,7 +20,7 @@ namespace VaWPFTheming
     /// </summary>
     public class VSControlStyles
     {
-        private static Type _type = null;
+        private static Type _vsResourceKeysType = null;
         /// <summary>
         /// This is true whenever no main window exists yet, not only inside a designer; callers
         /// then get the fallback styles.
@@ -76,21 +76,21 @@ namespace VaWPFTheming
                 if (IsDesignMode || ThemeContext.IDEVersion <= 10)
                     return null;
 
-                // The type found is cached in _type; while it stays null, every call scans all
+                // The type found is cached; while it stays null, every call scans all
                 // loaded assemblies again.
-                if (_type == null)
+                if (_vsResourceKeysType == null)
                 {
                     foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
                     {
-                        _type = asm.GetType("Microsoft.VisualStudio.Shell.VsResourceKeys");
-                        if (_type != null)
+                        _vsResourceKeysType = asm.GetType("Microsoft.VisualStudio.Shell.VsResourceKeys");
+                        if (_vsResourceKeysType != null)
                             break;
                     }
 
                 }
-                if (_type != null)
+                if (_vsResourceKeysType != null)
                 {
-                    var prop = _type.GetProperty(name);
+                    var prop = _vsResourceKeysType.GetProperty(name);
                     if (prop != null && prop.CanRead)
                     {
                         // These are static properties, so the target is null; their value is a
