@@ -344,10 +344,10 @@ namespace VaWPFTheming.WindowGlow
                 return backColor;
 
             float backPercent = 1 - fraction;
-            int a = (int)(((float)backColor.A) * backPercent + ((float)frontColor.A) * fraction);
-            int r = (int)(((float)backColor.R) * backPercent + ((float)frontColor.R) * fraction);
-            int g = (int)(((float)backColor.G) * backPercent + ((float)frontColor.G) * fraction);
-            int b = (int)(((float)backColor.B) * backPercent + ((float)frontColor.B) * fraction);
+            int a = (int)(backColor.A * backPercent + frontColor.A * fraction);
+            int r = (int)(backColor.R * backPercent + frontColor.R * fraction);
+            int g = (int)(backColor.G * backPercent + frontColor.G * fraction);
+            int b = (int)(backColor.B * backPercent + frontColor.B * fraction);
             return Color.FromArgb(a, r, g, b);
         }
         private static Color[] GetGlowColors(Color baseColor, bool reversed)
@@ -385,7 +385,7 @@ namespace VaWPFTheming.WindowGlow
             if (power != 1.0f)
             {
                 for (int i = 0; i < colorBlend.Colors.Length; i++)
-                    colorBlend.Colors[i] = Color.FromArgb((int)((float)colorBlend.Colors[i].A * power), colorBlend.Colors[i]);
+                    colorBlend.Colors[i] = Color.FromArgb((int)(colorBlend.Colors[i].A * power), colorBlend.Colors[i]);
             }
 
             float[] colorPositions = new float[colorBlend.Colors.Length];
@@ -462,11 +462,11 @@ namespace VaWPFTheming.WindowGlow
                     gp.AddPie(r, 180, 90);
 
                     if (_cornerCup == GlowForm.CornerCup.Miter)
-                        gp.Flatten(new Matrix(), (float)(_weight / 2));
+                        gp.Flatten(new Matrix(), _weight / 2);
 
                     using (PathGradientBrush pgGlow = new PathGradientBrush(gp))
                     {
-                        pgGlow.CenterPoint = new PointF((float)(r.X + r.Width / 2), (float)(r.Y + r.Height / 2));
+                        pgGlow.CenterPoint = new PointF(r.X + r.Width / 2, r.Y + r.Height / 2);
                         pgGlow.CenterColor = _innerColor;
                         pgGlow.SurroundColors = new Color[] { _outerColor };
                         pgGlow.InterpolationColors = GetColorBlend(_outerColor, _innerColor, this.BorderBlendPos, true, 1.0f);
@@ -565,7 +565,7 @@ namespace VaWPFTheming.WindowGlow
         {
             get
             {
-                return (float)_borderWeight / (float)_weight;
+                return (float)_borderWeight / _weight;
             }
         }
 
@@ -574,10 +574,10 @@ namespace VaWPFTheming.WindowGlow
         /// </summary>
         public void UpdateGlow()
         {
-            IntPtr screenDc = WinGlowAPI.GetDC(IntPtr.Zero); ;
+            IntPtr screenDc = WinGlowAPI.GetDC(IntPtr.Zero);
             IntPtr memDc = WinGlowAPI.CreateCompatibleDC(screenDc);
-            IntPtr hBitmap = (IntPtr)0;
-            IntPtr hOldBitmap = (IntPtr)0;
+            IntPtr hBitmap = IntPtr.Zero;
+            IntPtr hOldBitmap = IntPtr.Zero;
             try
             {
                 using (Bitmap finalGlow = new Bitmap(this.Width, this.Height))
@@ -746,7 +746,7 @@ namespace VaWPFTheming.WindowGlow
         public WinGlowAPI.RECT GetPlacement(WinGlowAPI.RECT rect, DragPos actualDrag = DragPos.None)
         {
             CalcGlowPlacement(ref rect, _pos, _weight);
-            WinGlowAPI.RECT glowSizeRect = (WinGlowAPI.RECT)this.Bounds;
+            WinGlowAPI.RECT glowSizeRect = this.Bounds;
 
 
             if (actualDrag != DragPos.None && _dragPosition != actualDrag)
