@@ -19,7 +19,7 @@ namespace VaWPFTheming.WindowGlow
         private int _weight;
         private Point _cornerSizerWeight;
 
-        internal static IntPtr _defaultPerent = IntPtr.Zero;
+        internal static IntPtr _defaultParent = IntPtr.Zero;
         private IntPtr _ownerHandle;
         private bool _dragResize;
 
