@@ -34,7 +34,7 @@ namespace VaWPFTheming
                 catch (Exception) { }
             }
 
-            // Names found in neither enum map to an opaque blue error colour.
+            // Names found in neither enum map to an opaque black error colour.
             return RegisterColor("VAcolor_error", 0, 0, 0, 255);
         }
 
