@@ -52,7 +52,7 @@ namespace DradaVia.VisualAssist.WTCompletion
 
         public uint GetFlags()
         {
-            return 8u;
+            return (uint)UpdateCompletionFlags.CSF_CUSTOMCOMMIT;
         }
 
         public int GetCount()
@@ -77,12 +77,12 @@ namespace DradaVia.VisualAssist.WTCompletion
                         var attribs = new ImageAttributes
                         {
                             Dpi = (int)DpiHelper.LogicalDpiX,
-                            Format = 2u,
-                            ImageType = 1u,
+                            Format = (uint)_UIDataFormat.DF_WinForms,
+                            ImageType = (uint)_UIImageType.IT_Bitmap,
                             LogicalHeight = 16,
                             LogicalWidth = 16,
                             StructSize = Marshal.SizeOf(typeof(ImageAttributes)),
-                            Flags = 15u,
+                            Flags = (uint)_ImageAttributesFlags.IAF_RequiredFlags,
                         };
 
                         var uiObject = this._imageService.GetImage(completion3.IconMoniker, attribs);
@@ -164,12 +164,12 @@ namespace DradaVia.VisualAssist.WTCompletion
 
                 if (this._completionSet.SelectionStatus.IsSelected)
                 {
-                    pdwFlags |= 1U;
+                    pdwFlags |= (uint)UpdateCompletionFlags.GBM_SELECT;
                 }
 
                 if (this._completionSet.SelectionStatus.IsUnique)
                 {
-                    pdwFlags |= 2U;
+                    pdwFlags |= (uint)UpdateCompletionFlags.GBM_UNIQUE;
                 }
 
                 return VSConstants.S_OK;
@@ -187,7 +187,6 @@ namespace DradaVia.VisualAssist.WTCompletion
                 var completion = this._completionSet.Completions[iIndex];
                 pbstrCompleteWord = "";
 
-                var point = this._completionSet.SelectionStatus;
                 this._completionSet.SelectionStatus = new CompletionSelectionStatus(completion, fSelected != 0, true);
 
                 this._session.Commit();
@@ -203,7 +202,7 @@ namespace DradaVia.VisualAssist.WTCompletion
         {
             if (null != this._session)
             {
-                ((IIntellisenseSession)this._session).Dismiss();
+                this._session.Dismiss();
                 this._session = null;
             }
 
