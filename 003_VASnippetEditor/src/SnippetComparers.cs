@@ -158,8 +158,7 @@ namespace VASnippetEditor
                                 result = String.Compare(x.Text, y.Text, false);
                                 continue;
                             case CharType.number:
-                                ulong c = x.Number;
-                                result = c.CompareTo(y.Number);
+                                result = x.Number.CompareTo(y.Number);
                                 continue;
                             default:
                                 result = x.Text.CompareTo(y.Text);
@@ -287,7 +286,7 @@ namespace VASnippetEditor
         {
             internal bool RefactoringOrSuggestionsForType(ref int cmp, Snippet snip1, Snippet snip2)
             {
-                int mask = 48;
+                int mask = (int)(Snippet.TypeMask.SuggestionsForType | Snippet.TypeMask.Refactoring);
 
                 int ltype = (int)snip1.Mask & mask;
                 int rtype = (int)snip2.Mask & mask;
@@ -314,10 +313,8 @@ namespace VASnippetEditor
                     return cmp;
                 }
 
-                string title1 = snip1.GetTitleString(true);
-                string title2 = snip2.GetTitleString(true);
-                string left = Prepare(title1);
-                string right = Prepare(title2);
+                string left = Prepare(snip1.GetTitleString(true));
+                string right = Prepare(snip2.GetTitleString(true));
                 bool left_empty = String.IsNullOrEmpty(left);
                 bool right_empty = String.IsNullOrEmpty(right);
 
