@@ -181,8 +181,7 @@ namespace VASnippetEditor
 
         internal static Snippet.Language LanguageByFilePath(string file_path)
         {
-            var file = System.IO.Path.GetFileNameWithoutExtension(file_path);
-            var lng = file.ToLower();
+            var lng = System.IO.Path.GetFileNameWithoutExtension(file_path).ToLower();
 
             switch (lng)
             {
@@ -1577,14 +1576,14 @@ namespace VASnippetEditor
             try
             {
                 Func<string, string> NotNullOrEmpty = (s) => { if (string.IsNullOrEmpty(s)) return null; else return s; };
-                var coldelSnippetData =
+                var xSnippetData =
                     new XElement("VA_Snippet",
                         new XElement("Language", NotNullOrEmpty(this.LanguageName)),
                         new XElement("Title", NotNullOrEmpty(this.FullTitle)),
                         new XElement("Shortcut", NotNullOrEmpty(this.FullShortcut)),
                         new XElement("Description", NotNullOrEmpty(this.Description)),
                         new XElement("Code", NotNullOrEmpty(this.Code)));
-                coldelSnippetData.WriteTo(writer);
+                xSnippetData.WriteTo(writer);
             }
             catch { ;}
         }
