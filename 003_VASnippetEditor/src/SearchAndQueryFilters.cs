@@ -154,7 +154,7 @@ namespace VASnippetEditor
         }
         catch (AggregateException ae)
         {
-          ae.Handle(e => (e is ThreadAbortException) ? true : false);
+          ae.Handle(e => e is ThreadAbortException);
         }
         return timed_out ? default(T) : task.Result;
       }
