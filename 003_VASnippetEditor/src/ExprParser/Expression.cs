@@ -16,16 +16,16 @@ namespace ExprParser
 
 		// terminals are quoted strings, identifiers, 
 		// e.g. "abc"  'abc'  _xyz  _12  12.3 
-		private static readonly string p0 = @"(?:""""|""[^""\\]*(?:\\.[^""\\]*)*"")";
-		private static readonly string p1 = @"(?:''|'[^'\\]*(?:\\.[^'\\]*)*')";
-		private static readonly string p2 = @"(?:!?_\w+|!?[\w-[0-9_]]\w*)";
-		private static readonly string p3 = @"(?:\!\=|\=\=|\<\=|\>\=|\<\>|\|\||\&\&)";
-		private static readonly string p4 = @"(?:[\|\&\-\+\*\/\%\!\(\)])";
-		private static readonly string p5 = @"(?:\d+(?:\.\d+)?)";
-		private static readonly string p6 = @"(?:\S)";
+		private static readonly string p_dq_text = @"(?:""""|""[^""\\]*(?:\\.[^""\\]*)*"")";
+		private static readonly string p_sq_text = @"(?:''|'[^'\\]*(?:\\.[^'\\]*)*')";
+		private static readonly string p_identifier = @"(?:!?_\w+|!?[\w-[0-9_]]\w*)";
+		private static readonly string p_two_char_op = @"(?:\!\=|\=\=|\<\=|\>\=|\<\>|\|\||\&\&)";
+		private static readonly string p_one_char_op = @"(?:[\|\&\-\+\*\/\%\!\(\)])";
+		private static readonly string p_number = @"(?:\d+(?:\.\d+)?)";
+		private static readonly string p_other_char = @"(?:\S)";
 
 		private static Regex m_parser = new Regex(
-			string.Format(@"\s*({0}|{1}|{2}|{3}|{4}|{5}|{6})\s*", p0, p1, p2, p3, p4, p5, p6),
+			string.Format(@"\s*({0}|{1}|{2}|{3}|{4}|{5}|{6})\s*", p_dq_text, p_sq_text, p_identifier, p_two_char_op, p_one_char_op, p_number, p_other_char),
 			RegexOptions.Compiled
 		);
 		private static Regex m_case_regex = new Regex(@"(?<=(\W|^\W*))\bCASE\b\s.*?\s\bEND\b(?=(\W|\W*$))", RegexOptions.IgnoreCase | RegexOptions.Compiled);
