@@ -520,37 +520,37 @@ namespace ExprParser
 
 			if(a as ArrayType !=null || b as ArrayType !=null)
 			{
-				object kOther;
-				ArrayType ass;
+				object other;
+				ArrayType arr;
 				bool arr_first=false;
 				if(a as ArrayType !=null)
 				{
-					ass =(a as ArrayType);
-					kOther=b;
+					arr =(a as ArrayType);
+					other=b;
 					arr_first=true;
 				}
 				else
 				{
-					ass =(b as ArrayType);
-					kOther=a;
+					arr =(b as ArrayType);
+					other=a;
 				}
 
-				foreach (var el in ass.args)
+				foreach (var el in arr.args)
 				{
-					bool inter= Compare(arr_first?el:kOther, arr_first?kOther:el,ignore_case,fnc);
-					if(inter && ass.members == ArrayMembers.any)
+					bool inter= Compare(arr_first?el:other, arr_first?other:el,ignore_case,fnc);
+					if(inter && arr.members == ArrayMembers.any)
 						return true;
-					if(inter && ass.members == ArrayMembers.none)
+					if(inter && arr.members == ArrayMembers.none)
 						return false;
-					if(inter == false && ass.members == ArrayMembers.each)
+					if(inter == false && arr.members == ArrayMembers.each)
 						return false;
 				}
 
-				if(ass.members == ArrayMembers.any)
+				if(arr.members == ArrayMembers.any)
 					return false;
-				if(ass.members == ArrayMembers.none)
+				if(arr.members == ArrayMembers.none)
 					return true;
-				if(ass.members == ArrayMembers.each)
+				if(arr.members == ArrayMembers.each)
 					return true;
 
 				return false;
@@ -638,7 +638,7 @@ namespace ExprParser
 
 		private static bool Contains(List<object> a,bool case_sensitive=true, bool invert=false)
 		{
-			bool CaseSensitiveContains(string inp, string pat)
+			bool TextContains(string inp, string pat)
 			{
 				return case_sensitive ? inp.Contains(pat) : inp.IndexOf(pat, StringComparison.CurrentCultureIgnoreCase) >= 0;
 			}
@@ -671,7 +671,7 @@ namespace ExprParser
 						return ar.args.Contains(o2, ObjEqComparerICase.Instance);
 				}
 			}
-			return IsMatch(o1, o2, CaseSensitiveContains);
+			return IsMatch(o1, o2, TextContains);
 		}	
 
 
@@ -1062,7 +1062,7 @@ namespace ExprParser
 			int negate_sys_type = 0;
 			string op;
 
-			var result2 = Expr(priority + 1);
+			var result = Expr(priority + 1);
 
 			while ((op = CurrText) != null
 				&& (ops_arr.Contains(op)
@@ -1074,18 +1074,18 @@ namespace ExprParser
 					if (negate_sys_type == -1)
 						op = op.Substring(1);
 
-					result2 = Eval("§" + op, result2, Expr(priority + 1));
+					result = Eval("§" + op, result, Expr(priority + 1));
 
 					if (negate_sys_type == -1)
-						result2 = !CastToBool(result2);
+						result = !CastToBool(result);
 
 					negate_sys_type = 0;
 					continue;
 				}
 
-				result2 = Eval(op, result2, Expr(priority + 1));
+				result = Eval(op, result, Expr(priority + 1));
 			}
-			return result2;
+			return result;
 		}
 
 		private object Factor(Token t) {
