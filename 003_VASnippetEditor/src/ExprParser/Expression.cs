@@ -329,8 +329,7 @@ namespace ExprParser
 
 			if (obj is ArrayType)
 			{
-				var arr2s = (obj as ArrayType);
-				return arr2s.ToString();
+				return (obj as ArrayType).ToString();
 			}
 
 			return Convert.ToString(obj, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
@@ -878,8 +877,7 @@ namespace ExprParser
 							like_pattern = like_pattern.Replace(@"\[", "[").Replace(@"\]", "]").Replace(@"\^", "^");
 						}
 
-						bool result = Regex.IsMatch(inp, like_pattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
-						return result;
+						return Regex.IsMatch(inp, like_pattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
 				}; return IsMatch(a[0], a[1], fnc2); } },
 
 
@@ -981,9 +979,7 @@ namespace ExprParser
 			{
 				if (Start())
 				{
-					var r = Expr(0);
-
-					return r;
+					return Expr(0);
 				}
 			}
 			catch (EvalException ex)
