@@ -105,7 +105,7 @@ namespace ExprParser
 			}
 
 
-			public bool TextEqualsIC(string str, bool ignore_case)
+			public bool TextEquals(string str, bool ignore_case)
 			{
 				return string.Equals(str, Text, ignore_case ? StringComparison.InvariantCultureIgnoreCase : StringComparison.InvariantCulture);
 			}
@@ -787,7 +787,7 @@ namespace ExprParser
 				var cu = tokens.Curr;
 				var nx = tokens.Next;
 
-				if (cu.Text == "!" || cu.TextEqualsIC("not",true))
+				if (cu.Text == "!" || cu.TextEquals("not",true))
 				{
 
 					if (nx == null || nx.IsNumber || nx.IsOperator)
@@ -1115,12 +1115,12 @@ namespace ExprParser
 
 		private object ResolveText(string s)
 		{
-			string s1 = s.Substring(0, 1);
-			string s2 = s.Substring(1, s.LastIndexOf(s1) - 1).Replace("\\" + s1, s1)
+			string quote = s.Substring(0, 1);
+			string text = s.Substring(1, s.LastIndexOf(quote) - 1).Replace("\\" + quote, quote)
 				.Replace("\\t", "\t").Replace("\\n", "\n").Replace("\\r", "\r");
 			
 			MoveNext();
-			return s2;
+			return text;
 		}
 
 		private object ResolveNumber(string s)
