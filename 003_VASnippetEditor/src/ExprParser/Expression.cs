@@ -16,16 +16,16 @@ namespace ExprParser
 
 		// terminals are quoted strings, identifiers, 
 		// e.g. "abc"  'abc'  _xyz  _12  12.3 
-		private static readonly string p0 = @"(?:""""|""[^""\\]*(?:\\.[^""\\]*)*"")";
-		private static readonly string p1 = @"(?:''|'[^'\\]*(?:\\.[^'\\]*)*')";
-		private static readonly string p2 = @"(?:!?_\w+|!?[\w-[0-9_]]\w*)";
-		private static readonly string p3 = @"(?:\!\=|\=\=|\<\=|\>\=|\<\>|\|\||\&\&)";
-		private static readonly string p4 = @"(?:[\|\&\-\+\*\/\%\!\(\)])";
-		private static readonly string p5 = @"(?:\d+(?:\.\d+)?)";
-		private static readonly string p6 = @"(?:\S)";
+		private static readonly string p_dq_text = @"(?:""""|""[^""\\]*(?:\\.[^""\\]*)*"")";
+		private static readonly string p_sq_text = @"(?:''|'[^'\\]*(?:\\.[^'\\]*)*')";
+		private static readonly string p_identifier = @"(?:!?_\w+|!?[\w-[0-9_]]\w*)";
+		private static readonly string p_two_char_op = @"(?:\!\=|\=\=|\<\=|\>\=|\<\>|\|\||\&\&)";
+		private static readonly string p_one_char_op = @"(?:[\|\&\-\+\*\/\%\!\(\)])";
+		private static readonly string p_number = @"(?:\d+(?:\.\d+)?)";
+		private static readonly string p_other_char = @"(?:\S)";
 
 		private static Regex m_parser = new Regex(
-			string.Format(@"\s*({0}|{1}|{2}|{3}|{4}|{5}|{6})\s*", p0, p1, p2, p3, p4, p5, p6),
+			string.Format(@"\s*({0}|{1}|{2}|{3}|{4}|{5}|{6})\s*", p_dq_text, p_sq_text, p_identifier, p_two_char_op, p_one_char_op, p_number, p_other_char),
 			RegexOptions.Compiled
 		);
 		private static Regex m_case_regex = new Regex(@"(?<=(\W|^\W*))\bCASE\b\s.*?\s\bEND\b(?=(\W|\W*$))", RegexOptions.IgnoreCase | RegexOptions.Compiled);
@@ -105,7 +105,7 @@ namespace ExprParser
 			}
 
 
-			public bool TextEqualsIC(string str, bool ignore_case)
+			public bool TextEquals(string str, bool ignore_case)
 			{
 				return string.Equals(str, Text, ignore_case ? StringComparison.InvariantCultureIgnoreCase : StringComparison.InvariantCulture);
 			}
@@ -329,8 +329,7 @@ namespace ExprParser
 
 			if (obj is ArrayType)
 			{
-				var arr2s = (obj as ArrayType);
-				return arr2s.ToString();
+				return (obj as ArrayType).ToString();
 			}
 
 			return Convert.ToString(obj, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
@@ -520,37 +519,37 @@ namespace ExprParser
 
 			if(a as ArrayType !=null || b as ArrayType !=null)
 			{
-				object kOther;
-				ArrayType ass;
+				object other;
+				ArrayType arr;
 				bool arr_first=false;
 				if(a as ArrayType !=null)
 				{
-					ass =(a as ArrayType);
-					kOther=b;
+					arr =(a as ArrayType);
+					other=b;
 					arr_first=true;
 				}
 				else
 				{
-					ass =(b as ArrayType);
-					kOther=a;
+					arr =(b as ArrayType);
+					other=a;
 				}
 
-				foreach (var el in ass.args)
+				foreach (var el in arr.args)
 				{
-					bool inter= Compare(arr_first?el:kOther, arr_first?kOther:el,ignore_case,fnc);
-					if(inter && ass.members == ArrayMembers.any)
+					bool inter= Compare(arr_first?el:other, arr_first?other:el,ignore_case,fnc);
+					if(inter && arr.members == ArrayMembers.any)
 						return true;
-					if(inter && ass.members == ArrayMembers.none)
+					if(inter && arr.members == ArrayMembers.none)
 						return false;
-					if(inter == false && ass.members == ArrayMembers.each)
+					if(inter == false && arr.members == ArrayMembers.each)
 						return false;
 				}
 
-				if(ass.members == ArrayMembers.any)
+				if(arr.members == ArrayMembers.any)
 					return false;
-				if(ass.members == ArrayMembers.none)
+				if(arr.members == ArrayMembers.none)
 					return true;
-				if(ass.members == ArrayMembers.each)
+				if(arr.members == ArrayMembers.each)
 					return true;
 
 				return false;
@@ -638,7 +637,7 @@ namespace ExprParser
 
 		private static bool Contains(List<object> a,bool case_sensitive=true, bool invert=false)
 		{
-			bool CaseSensitiveContains(string inp, string pat)
+			bool TextContains(string inp, string pat)
 			{
 				return case_sensitive ? inp.Contains(pat) : inp.IndexOf(pat, StringComparison.CurrentCultureIgnoreCase) >= 0;
 			}
@@ -671,7 +670,7 @@ namespace ExprParser
 						return ar.args.Contains(o2, ObjEqComparerICase.Instance);
 				}
 			}
-			return IsMatch(o1, o2, CaseSensitiveContains);
+			return IsMatch(o1, o2, TextContains);
 		}	
 
 
@@ -788,7 +787,7 @@ namespace ExprParser
 				var cu = tokens.Curr;
 				var nx = tokens.Next;
 
-				if (cu.Text == "!" || cu.TextEqualsIC("not",true))
+				if (cu.Text == "!" || cu.TextEquals("not",true))
 				{
 
 					if (nx == null || nx.IsNumber || nx.IsOperator)
@@ -878,8 +877,7 @@ namespace ExprParser
 							like_pattern = like_pattern.Replace(@"\[", "[").Replace(@"\]", "]").Replace(@"\^", "^");
 						}
 
-						bool result = Regex.IsMatch(inp, like_pattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
-						return result;
+						return Regex.IsMatch(inp, like_pattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
 				}; return IsMatch(a[0], a[1], fnc2); } },
 
 
@@ -981,9 +979,7 @@ namespace ExprParser
 			{
 				if (Start())
 				{
-					var r = Expr(0);
-
-					return r;
+					return Expr(0);
 				}
 			}
 			catch (EvalException ex)
@@ -1062,7 +1058,7 @@ namespace ExprParser
 			int negate_sys_type = 0;
 			string op;
 
-			var result2 = Expr(priority + 1);
+			var result = Expr(priority + 1);
 
 			while ((op = CurrText) != null
 				&& (ops_arr.Contains(op)
@@ -1074,18 +1070,18 @@ namespace ExprParser
 					if (negate_sys_type == -1)
 						op = op.Substring(1);
 
-					result2 = Eval("§" + op, result2, Expr(priority + 1));
+					result = Eval("§" + op, result, Expr(priority + 1));
 
 					if (negate_sys_type == -1)
-						result2 = !CastToBool(result2);
+						result = !CastToBool(result);
 
 					negate_sys_type = 0;
 					continue;
 				}
 
-				result2 = Eval(op, result2, Expr(priority + 1));
+				result = Eval(op, result, Expr(priority + 1));
 			}
-			return result2;
+			return result;
 		}
 
 		private object Factor(Token t) {
@@ -1119,12 +1115,12 @@ namespace ExprParser
 
 		private object ResolveText(string s)
 		{
-			string s1 = s.Substring(0, 1);
-			string s2 = s.Substring(1, s.LastIndexOf(s1) - 1).Replace("\\" + s1, s1)
+			string quote = s.Substring(0, 1);
+			string text = s.Substring(1, s.LastIndexOf(quote) - 1).Replace("\\" + quote, quote)
 				.Replace("\\t", "\t").Replace("\\n", "\n").Replace("\\r", "\r");
 			
 			MoveNext();
-			return s2;
+			return text;
 		}
 
 		private object ResolveNumber(string s)
