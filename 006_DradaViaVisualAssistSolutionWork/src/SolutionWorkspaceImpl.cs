@@ -247,14 +247,14 @@ namespace DradaVia.VisualAssist.SolutionWorkspace
 
         private async Task<IEnumerable<string>> GetProjectsInSolutionAsync(IIndexWorkspaceService idxWorkspaceService, string solutionFilePath)
         {
-            // The string in FileReferenceKinds, 3 here and 1 in GetFilesInProjectAsync, is the
-            // only thing that makes these two queries differ.
+            // The reference type, ProjectReference here and Source in GetFilesInProjectAsync, is
+            // the only thing that makes these two queries differ.
             IEnumerable<FileReferenceResult>? fileRefResults = await idxWorkspaceService.GetFileReferencesAsync(solutionFilePath, // workspace-relative if rooted (1st char is '\')
-                                                                                      false, // exactMatch
+                                                                                      false, // refreshOption
                                                                                       default, // CancellationToken
-                                                                                      null, // fileName
-                                                                                      null, // extension
-                                                                                      new int[] { 3 });   // FileReferenceKinds
+                                                                                      null, // target
+                                                                                      null, // context
+                                                                                      new int[] { (int)FileReferenceInfoType.ProjectReference });   // referenceTypes
 
             if (fileRefResults is null)
             {
@@ -268,11 +268,11 @@ namespace DradaVia.VisualAssist.SolutionWorkspace
         private async Task<IEnumerable<string>> GetFilesInProjectAsync(IIndexWorkspaceService idxWorkspaceService, string projectFilePath)
         {
             IEnumerable<FileReferenceResult> fileRefResults = await idxWorkspaceService.GetFileReferencesAsync(projectFilePath, // workspace-relative if rooted (1st char is '\')
-                                                                                      false, // exactMatch
+                                                                                      false, // refreshOption
                                                                                       default, // CancellationToken
-                                                                                      null, // fileName
-                                                                                      null, // extension
-                                                                                      new int[] { 1 });   // FileReferenceKinds
+                                                                                      null, // target
+                                                                                      null, // context
+                                                                                      new int[] { (int)FileReferenceInfoType.Source });   // referenceTypes
 
             if (fileRefResults is null)
             {
