@@ -587,7 +587,7 @@ namespace VASnippetEditor
         void CMD_TE_InsertKeyword_Execute()
         {
             ((UIElement)m_code_src).Focus();
-            var ctxMenu = ReservedString.GetContextMenu(this.InsetKeywordItem_Click, this.EnabledReservedStrings);
+            var ctxMenu = ReservedString.GetContextMenu(this.InsertKeywordItem_Click, this.EnabledReservedStrings);
             ctxMenu.PlacementTarget = m_btn_insert_keyword;
             ctxMenu.Placement = PlacementMode.Bottom;
             ctxMenu.IsOpen = true;

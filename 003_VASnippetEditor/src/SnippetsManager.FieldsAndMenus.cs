@@ -577,18 +577,18 @@ namespace VASnippetEditor
                 if (text.DesiredSize.Width > width)
                     width = text.DesiredSize.Width;
             }
-            ContextMenu resut = new ContextMenu() { FontSize = 12 };
+            ContextMenu result = new ContextMenu() { FontSize = 12 };
             TextBox tbox = WindowHelp.GetChildOfType<TextBox>(m_window.cb_pattern);
             foreach (var column_datum in column_data)
             {
                 RoutedEventHandler menu_item_pressed = null;
                 if (column_datum.pattern.Length == 0)
                 {
-                    resut.Items.Add(new Separator());
+                    result.Items.Add(new Separator());
                 }
                 else if (column_datum.type == "#")  // Heading
                 {
-                    resut.Items.Add(
+                    result.Items.Add(
                         new MenuItem()
                         {
                             Height = Double.NaN,
@@ -617,10 +617,10 @@ namespace VASnippetEditor
                         }
                     };
                     pattern_item.Click += menu_item_pressed;
-                    resut.Items.Add(pattern_item);
+                    result.Items.Add(pattern_item);
                 }
             }
-            return resut;
+            return result;
         }
         private ContextMenu CreateContextMenuForTextEditor()
         {
@@ -690,7 +690,7 @@ namespace VASnippetEditor
 
             // Keywords
             menu_item = new MenuItem() { Name = "mi_reserved_string", Header = "_Insert reserved string", InputGestureText = "Ctrl+I", Height = Double.NaN };
-            ReservedString.FillMenuItems(menu_item.Items, Double.NaN, new RoutedEventHandler(InsetKeywordItem_Click), EnabledReservedStrings);
+            ReservedString.FillMenuItems(menu_item.Items, Double.NaN, new RoutedEventHandler(InsertKeywordItem_Click), EnabledReservedStrings);
             result.Items.Add(menu_item);
             return result;
         }

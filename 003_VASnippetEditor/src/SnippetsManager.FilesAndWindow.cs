@@ -113,7 +113,7 @@ namespace VASnippetEditor
 		}
 
 
-		internal void SaveDirtyTemplates(bool sort_bofore_save = true)
+		internal void SaveDirtyTemplates(bool sort_before_save = true)
 		{
 			for (int scope = 0; scope < m_snippet_files.Count; ++scope)
 			{
@@ -122,9 +122,9 @@ namespace VASnippetEditor
 				{
 					if (by_lang_entry.Value.IsWritable)
 					{
-						if (by_lang_entry.Value.IsDirty || (sort_bofore_save && !SnippetComparers.IsSortedBy(by_lang_entry.Value.Snippets, SnippetComparers.ForSave)))
+						if (by_lang_entry.Value.IsDirty || (sort_before_save && !SnippetComparers.IsSortedBy(by_lang_entry.Value.Snippets, SnippetComparers.ForSave)))
 						{
-							if (sort_bofore_save)
+							if (sort_before_save)
 							{
 								by_lang_entry.Value.Snippets.Sort(SnippetComparers.ForSave);
 							}
@@ -585,7 +585,7 @@ namespace VASnippetEditor
 					ContextMenu cm2 = new ContextMenu();
 					cm2.FontSize = 12;
 					double width = double.NaN;
-					ReservedString.FillMenuItems(cm2.Items, width, InsetKeywordItem_Click, EnabledReservedStrings);
+					ReservedString.FillMenuItems(cm2.Items, width, InsertKeywordItem_Click, EnabledReservedStrings);
 					cm2.PlacementTarget = m_code_src;
 					cm2.IsOpen = true;
 				}

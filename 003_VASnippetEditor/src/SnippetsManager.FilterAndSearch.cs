@@ -241,11 +241,11 @@ namespace VASnippetEditor
             if (pattern == null)
                 pattern = GetSearchPattern();
 
-            bool ignore_case = m_window.chb_match_case.IsChecked ?? false;
+            bool match_case = m_window.chb_match_case.IsChecked ?? false;
             bool use_regex = m_window.chb_use_regex.IsChecked ?? false;
             bool whole_word = m_window.chb_whole_word.IsChecked ?? false;
 
-            return !applySearchingArgs.Equals(is_user_input, ignore_case, use_regex, whole_word, pattern, target);
+            return !applySearchingArgs.Equals(is_user_input, match_case, use_regex, whole_word, pattern, target);
         }
 
         void ApplySearching(bool is_user_input, String pattern = null, String target = null)
@@ -256,12 +256,12 @@ namespace VASnippetEditor
             if (pattern == null)
                 pattern = GetSearchPattern();
 
-            bool ignore_case = m_window.chb_match_case.IsChecked ?? false;
+            bool match_case = m_window.chb_match_case.IsChecked ?? false;
             bool use_regex = m_window.chb_use_regex.IsChecked ?? false;
             bool whole_word = m_window.chb_whole_word.IsChecked ?? false;
 
             // check arguments
-            if (applySearchingArgs.SetAndContinue(is_user_input, ignore_case, use_regex, whole_word, pattern, target))
+            if (applySearchingArgs.SetAndContinue(is_user_input, match_case, use_regex, whole_word, pattern, target))
             {
                 // check pattern 
                 var adorn = m_window.combo_pattern_decor.GetChildAdorner<RedAdorner>();
@@ -271,7 +271,7 @@ namespace VASnippetEditor
                 if (search != null)
                 {
                     Exception ex = null;
-                    switch (search.SetFilter(target, pattern, ignore_case, use_regex, whole_word, is_user_input, out ex))
+                    switch (search.SetFilter(target, pattern, match_case, use_regex, whole_word, is_user_input, out ex))
                     {
                         case SF_Searching.SetFilterResult.Error:
                             if (ex != null)
@@ -700,7 +700,7 @@ namespace VASnippetEditor
                 m_btn_code_undo.IsEnabled = m_code_src.CanUndo ? ContainsFocus(m_code_src) : false;
             }
         }
-        private void InsetKeywordItem_Click(object sender, RoutedEventArgs e)
+        private void InsertKeywordItem_Click(object sender, RoutedEventArgs e)
         {
             if (m_after_cleanup) return;
 

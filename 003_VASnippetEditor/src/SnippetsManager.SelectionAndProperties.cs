@@ -343,7 +343,7 @@ namespace VASnippetEditor
 
 		internal ContextMenu CreateRSContextMenu()
 		{
-			return ReservedString.GetContextMenu(InsetKeywordItem_Click, this.EnabledReservedStrings);
+			return ReservedString.GetContextMenu(InsertKeywordItem_Click, this.EnabledReservedStrings);
 		}
 
 		private void m_apply_sorting_switch_Unlock(object sender, EventArgs e)
