@@ -52,11 +52,11 @@ namespace VASnippetEditor
                     IsEnabled = (m_btn_new.IsEnabled),
                     Header = "_New",
                 });
-                subItem_new.Click += delegate(object sende, RoutedEventArgs ab)
+                subItem_new.Click += delegate(object sender, RoutedEventArgs e)
                 {
                     CMD_New_Execute();
                 };
-                m_btn_new.IsEnabledChanged += delegate(object sende, DependencyPropertyChangedEventArgs ab)
+                m_btn_new.IsEnabledChanged += delegate(object sender, DependencyPropertyChangedEventArgs e)
                 {
                     subItem_new.IsEnabled = (m_btn_new.IsEnabled);
                 };
@@ -70,11 +70,11 @@ namespace VASnippetEditor
                     IsEnabled = (m_btn_cut.IsEnabled),
                     Header = "Cu_t",
                 });
-                subItem_cut.Click += delegate(object sende, RoutedEventArgs ab)
+                subItem_cut.Click += delegate(object sender, RoutedEventArgs e)
                 {
                     CMD_Cut_Execute();
                 };
-                m_btn_cut.IsEnabledChanged += delegate(object sende, DependencyPropertyChangedEventArgs ab)
+                m_btn_cut.IsEnabledChanged += delegate(object sender, DependencyPropertyChangedEventArgs e)
                 {
                     subItem_cut.IsEnabled = (m_btn_cut.IsEnabled);
                 };
@@ -88,11 +88,11 @@ namespace VASnippetEditor
                     IsEnabled = (m_btn_copy.IsEnabled),
                     Header = "_Copy",
                 });
-                subItem_copy.Click += delegate(object sende, RoutedEventArgs ab)
+                subItem_copy.Click += delegate(object sender, RoutedEventArgs e)
                 {
                     CMD_Copy_Execute();
                 };
-                m_btn_copy.IsEnabledChanged += delegate(object sende, DependencyPropertyChangedEventArgs ab)
+                m_btn_copy.IsEnabledChanged += delegate(object sender, DependencyPropertyChangedEventArgs e)
                 {
                     subItem_copy.IsEnabled = (m_btn_copy.IsEnabled);
                 };
@@ -106,11 +106,11 @@ namespace VASnippetEditor
                     IsEnabled = (m_btn_paste.IsEnabled),
                     Header = "_Paste",
                 });
-                subItem_paste.Click += delegate(object sende, RoutedEventArgs ab)
+                subItem_paste.Click += delegate(object sender, RoutedEventArgs e)
                 {
                     CMD_Paste_Execute();
                 };
-                m_btn_paste.IsEnabledChanged += delegate(object sende, DependencyPropertyChangedEventArgs ab)
+                m_btn_paste.IsEnabledChanged += delegate(object sender, DependencyPropertyChangedEventArgs e)
                 {
                     subItem_paste.IsEnabled = (m_btn_paste.IsEnabled);
                 };
@@ -124,11 +124,11 @@ namespace VASnippetEditor
                     IsEnabled = (m_btn_delete.IsEnabled),
                     Header = "_Delete",
                 });
-                subItem_delete.Click += delegate(object sende, RoutedEventArgs ab)
+                subItem_delete.Click += delegate(object sender, RoutedEventArgs e)
                 {
                     CMD_Delete_Execute();
                 };
-                m_btn_delete.IsEnabledChanged += delegate(object sende, DependencyPropertyChangedEventArgs ab)
+                m_btn_delete.IsEnabledChanged += delegate(object sender, DependencyPropertyChangedEventArgs e)
                 {
                     subItem_delete.IsEnabled = (m_btn_delete.IsEnabled);
                 };
@@ -165,11 +165,11 @@ namespace VASnippetEditor
                     IsEnabled = (m_btn_user_input.IsEnabled),
                     Header = "_Preview Input Dialog",
                 });
-                subItem_preview_input.Click += delegate(object sende, RoutedEventArgs ab)
+                subItem_preview_input.Click += delegate(object sender, RoutedEventArgs e)
                 {
                     CMD_UserInputPreview_Execute();
                 };
-                m_btn_user_input.IsEnabledChanged += delegate(object sende, DependencyPropertyChangedEventArgs ab)
+                m_btn_user_input.IsEnabledChanged += delegate(object sender, DependencyPropertyChangedEventArgs e)
                 {
                     subItem_preview_input.IsEnabled = (m_btn_user_input.IsEnabled);
                 };

@@ -152,12 +152,12 @@ namespace VASnippetEditor
 					Directory.CreateDirectory(tpl_dir);
 				}
 
-				String[] assem_names = { "cpp.tpl" };
+				String[] file_names = { "cpp.tpl" };
 
-				foreach (String assem_name in assem_names)
+				foreach (String file_name in file_names)
 				{
 					// Check if file exists, if not create a new one.
-					String file_full_path = Path.Combine(tpl_dir, assem_name);
+					String file_full_path = Path.Combine(tpl_dir, file_name);
 
 					if (!File.Exists(file_full_path))
 					{
@@ -469,9 +469,9 @@ namespace VASnippetEditor
 			try
 			{
 				Snippet hit = null;
-				for (int try_ = 0; (hit == null) && try_ < 2; ++try_)
+				for (int attempt = 0; (hit == null) && attempt < 2; ++attempt)
 				{
-					StringComparison comparison = try_ == 0 ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase;
+					StringComparison comparison = attempt == 0 ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase;
 					foreach (Snippet snipp in this.m_list_items)
 					{
 						String str = snipp.PrimaryString;
@@ -582,12 +582,12 @@ namespace VASnippetEditor
 				m_code_src.Select(start_and_len.Start, start_and_len.Length);
 				if (str.StartsWith("$") && ReservedString.IsReservedString(str))
 				{ 
-					ContextMenu cm2 = new ContextMenu();
-					cm2.FontSize = 12;
+					ContextMenu menu = new ContextMenu();
+					menu.FontSize = 12;
 					double width = double.NaN;
-					ReservedString.FillMenuItems(cm2.Items, width, InsertKeywordItem_Click, EnabledReservedStrings);
-					cm2.PlacementTarget = m_code_src;
-					cm2.IsOpen = true;
+					ReservedString.FillMenuItems(menu.Items, width, InsertKeywordItem_Click, EnabledReservedStrings);
+					menu.PlacementTarget = m_code_src;
+					menu.IsOpen = true;
 				}
 			}
 		}

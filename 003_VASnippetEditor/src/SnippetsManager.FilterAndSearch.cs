@@ -365,8 +365,8 @@ namespace VASnippetEditor
         {
             if (m_after_cleanup) return;
 
-            var elm2 = e.NewFocus as DependencyObject;
-            if (elm2 != null && m_window.IsParentOf(elm2) && !(sender as DependencyObject).IsParentOf(e.NewFocus as DependencyObject))
+            var new_focus = e.NewFocus as DependencyObject;
+            if (new_focus != null && m_window.IsParentOf(new_focus) && !(sender as DependencyObject).IsParentOf(new_focus))
             {
                 ApplySearching(true);
             }

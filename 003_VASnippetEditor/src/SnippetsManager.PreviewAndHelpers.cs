@@ -85,31 +85,31 @@ namespace VASnippetEditor {
 			m_btn_user_input.IsEnabled = enable;
 		}
 
-		void undo_Click(object param0, RoutedEventArgs param1) { m_code_src.Undo(); }
+		void undo_Click(object sender, RoutedEventArgs e) { m_code_src.Undo(); }
 
-		void redo_Click(object param0, RoutedEventArgs param1) { m_code_src.Redo(); }
+		void redo_Click(object sender, RoutedEventArgs e) { m_code_src.Redo(); }
 
-		void cut_Click(object param0, RoutedEventArgs param1) { m_code_src.Cut(); }
+		void cut_Click(object sender, RoutedEventArgs e) { m_code_src.Cut(); }
 
-		void copy_Click(object param0, RoutedEventArgs param1) { m_code_src.Copy(); }
+		void copy_Click(object sender, RoutedEventArgs e) { m_code_src.Copy(); }
 
-		void paste_Click(object param0, RoutedEventArgs param1) { m_code_src.Paste(); }
+		void paste_Click(object sender, RoutedEventArgs e) { m_code_src.Paste(); }
 
-		void delete_Click(object param0, RoutedEventArgs param1) { m_code_src.SelectedText = string.Empty; }
+		void delete_Click(object sender, RoutedEventArgs e) { m_code_src.SelectedText = string.Empty; }
 
-		void selectAll_Click(object param0, RoutedEventArgs param1) { m_code_src.SelectAll(); }
+		void selectAll_Click(object sender, RoutedEventArgs e) { m_code_src.SelectAll(); }
 		
-		void code_new_Click(object param0, RoutedEventArgs param1) { WindowHelp.ClickButton(m_btn_new); }
+		void code_new_Click(object sender, RoutedEventArgs e) { WindowHelp.ClickButton(m_btn_new); }
 
-		void code_cut_Click(object param0, RoutedEventArgs param1) { WindowHelp.ClickButton(m_btn_cut); }
+		void code_cut_Click(object sender, RoutedEventArgs e) { WindowHelp.ClickButton(m_btn_cut); }
 
-		void code_copy_Click(object param0, RoutedEventArgs param1) { WindowHelp.ClickButton(m_btn_copy); }
+		void code_copy_Click(object sender, RoutedEventArgs e) { WindowHelp.ClickButton(m_btn_copy); }
 
-		void code_paste_Click(object param0, RoutedEventArgs param1) { WindowHelp.ClickButton(m_btn_paste); }
+		void code_paste_Click(object sender, RoutedEventArgs e) { WindowHelp.ClickButton(m_btn_paste); }
 
-		void code_delete_Click(object param0, RoutedEventArgs param1) { WindowHelp.ClickButton(m_btn_delete); }
+		void code_delete_Click(object sender, RoutedEventArgs e) { WindowHelp.ClickButton(m_btn_delete); }
 
-		void code_userdefined_Click(object param0, RoutedEventArgs param1)	{ WindowHelp.ClickButton(m_btn_user_input); }
+		void code_userdefined_Click(object sender, RoutedEventArgs e)	{ WindowHelp.ClickButton(m_btn_user_input); }
 
 		#endregion
 	}

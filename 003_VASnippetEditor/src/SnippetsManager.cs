@@ -447,12 +447,12 @@ namespace VASnippetEditor
 			fileData.FileName = sTemplateFile;
 
 			var fp = new FileIOPermission(FileIOPermissionAccess.Write, sTemplateFile);
-			var permSetone = new PermissionSet(PermissionState.None);
-			permSetone.AddPermission(fp);
+			var permission_set = new PermissionSet(PermissionState.None);
+			permission_set.AddPermission(fp);
 
 			fileData.IsWritable = ((File.GetAttributes(sTemplateFile) & FileAttributes.ReadOnly) != 0
 																	? false
-																	: permSetone.IsSubsetOf(AppDomain.CurrentDomain.PermissionSet));
+																	: permission_set.IsSubsetOf(AppDomain.CurrentDomain.PermissionSet));
 
 			string entry = "";
 			StringBuilder code_data = new StringBuilder();
