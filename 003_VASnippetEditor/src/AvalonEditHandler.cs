@@ -368,8 +368,8 @@ namespace VASnippetEditor
             if (textView.Document.Text.Length == 0 || textView.Document.Text.GetHashCode() != m_segments_hash)
                return;
 
-            var t = PresentationSource.FromVisual(textView);
-            Matrix m = t.CompositionTarget.TransformToDevice;
+            var source = PresentationSource.FromVisual(textView);
+            Matrix m = source.CompositionTarget.TransformToDevice;
 
             double device_pen_thickness            = 1 / m.M11;
             
@@ -380,8 +380,7 @@ namespace VASnippetEditor
             Rect prev_rect                         = new Rect();
             Action<Rect> DrawMatch = new Action<Rect>((curr) =>
             {
-               Rect rounded_rect     = curr;
-               drawingContext.DrawRectangle(BGBrush, null, rounded_rect);
+               drawingContext.DrawRectangle(BGBrush, null, curr);
 
                if (Math.Round(Math.Abs(curr.Left - prev_rect.Right)) < 0.5)
                {
@@ -415,15 +414,15 @@ namespace VASnippetEditor
 
                   foreach (Rect r in segment_rects)
                   {
-                     Rect old_r = r;
+                     Rect visible_r = r;
 
                      if (r.Width < 2)           /* NOTE. empty 'string.Empty' patterns, e.g. '$' will result in .Width = 0.0 */
-                        old_r.Width = 2;        /* so I do add some width to deal with zero-length patterns */
+                        visible_r.Width = 2;    /* so I do add some width to deal with zero-length patterns */
                      
-                     old_r.Intersect(textview_rect);
-                     if (old_r.Width > 0 && old_r.Height > 0)
+                     visible_r.Intersect(textview_rect);
+                     if (visible_r.Width > 0 && visible_r.Height > 0)
                      {
-                        DrawMatch(old_r);
+                        DrawMatch(visible_r);
                      }
                   }
                }
@@ -501,17 +500,17 @@ namespace VASnippetEditor
             try
             {
                Point      mouse_pos  = e.GetPosition(m_code_src);
-               string            new_str;
+               string            ph_text;
 
-               if (!string.IsNullOrEmpty(new_str = PlaceholderFromPoint(m_code_src, ref mouse_pos, true, true)))
+               if (!string.IsNullOrEmpty(ph_text = PlaceholderFromPoint(m_code_src, ref mouse_pos, true, true)))
                {
-                  if (new_str[0] == '$')
+                  if (ph_text[0] == '$')
                   {
-                     ReservedString       reserved = ReservedString.Find(new_str);
+                     ReservedString       reserved = ReservedString.Find(ph_text);
 
                      if (reserved != null)
                      {
-                        int           kw_id       = reserved.KeywordIndex(new_str);
+                        int           kw_id       = reserved.KeywordIndex(ph_text);
 
                         m_toolTipPos              = mouse_pos;
 
@@ -549,7 +548,7 @@ namespace VASnippetEditor
                         e.Handled                  = true;
                      }
                   }
-                  else if (new_str.Length > 2 && new_str[0] == '%')
+                  else if (ph_text.Length > 2 && ph_text[0] == '%')
                   {
                      /* environment variables support */
                      m_toolTipPos               = mouse_pos;
@@ -560,14 +559,14 @@ namespace VASnippetEditor
                      }
                      m_toolTip.PlacementTarget  = m_code_src;
 
-                     string env_var_val         = Environment.GetEnvironmentVariable(new_str.Substring(1, new_str.Length - 2));
+                     string env_var_val         = Environment.GetEnvironmentVariable(ph_text.Substring(1, ph_text.Length - 2));
                      if (env_var_val == null)
                      {
                         m_toolTip.Content          = "Environment variable currently does not exist";
                      }
                      else
                      {
-                        m_toolTip.Content          = string.Format("Environment variable currently expands to \"{0}\"", (object)env_var_val);
+                        m_toolTip.Content          = string.Format("Environment variable currently expands to \"{0}\"", env_var_val);
                      }
                      m_toolTip.IsOpen           = true;
                      e.Handled                  = true;
@@ -885,12 +884,12 @@ namespace VASnippetEditor
                      #region CSharp Mods
                      if (language == Snippet.Language.CSharp)
                      {
-                        HighlightingRuleSet rulerSet = syntaxHighlighting.GetNamedRuleSet("CommentMarkerSet");
+                        HighlightingRuleSet commentMarkerSet = syntaxHighlighting.GetNamedRuleSet("CommentMarkerSet");
 
-                        if (rulerSet != null)
+                        if (commentMarkerSet != null)
                         {
-                           rulerSet.Rules.Clear();
-                           rulerSet.Spans.Clear();
+                           commentMarkerSet.Rules.Clear();
+                           commentMarkerSet.Spans.Clear();
                         }
                      }
 
@@ -1040,19 +1039,19 @@ namespace VASnippetEditor
                   foreach (var rsstr in grp.Value)
                   {
                      IList<string>   kws = rsstr.Keywords;
-                     List<int>       so  = new List<int>();
+                     List<int>       kw_ids = new List<int>();
 
                      for(int i = 0; i < kws.Count; i++)
                      {
                         if (kws[i].StartsWith(current_token, StringComparison.InvariantCultureIgnoreCase) == true)
                         {
-                           so.Add(i);
+                           kw_ids.Add(i);
                         }
                      }
 
-                     if (so.Count > 0)
+                     if (kw_ids.Count > 0)
                      {
-                        mapping.Add(new KeyValuePair<ReservedString, List<int>>(rsstr, so));
+                        mapping.Add(new KeyValuePair<ReservedString, List<int>>(rsstr, kw_ids));
                      }
                   }
                }
