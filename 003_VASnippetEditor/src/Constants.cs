@@ -2,7 +2,7 @@ namespace VASnippetEditor
 {
     class Constants
     {
-        public static string NoWritePerimissionText
+        public static string NoWritePermissionText
         {
             get { return "(locked)"; }
         }

@@ -234,16 +234,16 @@ namespace VASnippetEditor
 					cxt_menu.HorizontalOffset = pt.X;
 					cxt_menu.VerticalOffset = pt.Y;
 
-					var ss = new AvalonEditHandler.StartAndLength();
+					var ph_span = new AvalonEditHandler.StartAndLength();
 					var cp = this.textEditor.TextArea.Caret.Position;
-					var ph = AvalonEditHandler.PlaceholderFromPosition(textEditor, cp, true, true, ss);
+					var ph = AvalonEditHandler.PlaceholderFromPosition(textEditor, cp, true, true, ph_span);
 
 					if (!string.IsNullOrEmpty(ph))
 					{
-						var pos = textEditor.Document.GetLocation(ss.Start);
+						var pos = textEditor.Document.GetLocation(ph_span.Start);
 						if (pos != cp.Location)
 						{
-							textEditor.Select(ss.Start, ss.Length);
+							textEditor.Select(ph_span.Start, ph_span.Length);
 						}
 					}
 
@@ -317,7 +317,7 @@ namespace VASnippetEditor
 
 			// From registry
 
-			int last_filter_on_type = AppSettings.GetDialogSetting<int>("SnippetType", (int)-1);
+			int last_filter_on_type = AppSettings.GetDialogSetting<int>("SnippetType", -1);
 			Snippet.Scope last_scope = AppSettings.GetDialogSetting<Snippet.Scope>("SnippetScope", Snippet.Scope.Private);
 
 			Snippet.Language last_lang = AppSettings.GetDialogSetting<Snippet.Language>("Root Node", Snippet.Language.Cpp);
@@ -342,7 +342,7 @@ namespace VASnippetEditor
 					last_lang = (Snippet.Language)LoadParams.mRootSnippetLanguage;
 				}
 
-				if (LoadParams.mSnippetFilter == 1)
+				if (LoadParams.mSnippetFilter == (int)VA_SnippetFilter.Refactor)
 				{
 					// Refactoring
 
