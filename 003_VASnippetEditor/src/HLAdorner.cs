@@ -126,15 +126,15 @@ namespace VASnippetEditor
                         int firstVisIdx = tb.GetFirstVisibleLineIndex();
                         int lastVisIdx = tb.GetLastVisibleLineIndex();
 
-                        int firstVisLine = tb.GetLineIndexFromCharacterIndex(start);
-                        int lastVisLine = tb.GetLineIndexFromCharacterIndex(end);
+                        int startLine = tb.GetLineIndexFromCharacterIndex(start);
+                        int endLine = tb.GetLineIndexFromCharacterIndex(end);
 
-                        if (firstVisLine < firstVisIdx)
+                        if (startLine < firstVisIdx)
                         {
                             start = tb.GetCharacterIndexFromLineIndex(firstVisIdx - 1);
                             startLocation = tb.GetRectFromCharacterIndex(start);
                         }
-                        if (lastVisLine > lastVisIdx)
+                        if (endLine > lastVisIdx)
                         {
                             end = tb.GetCharacterIndexFromLineIndex(lastVisIdx + 1);
                             endLocation = tb.GetRectFromCharacterIndex(end);

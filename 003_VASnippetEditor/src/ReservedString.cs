@@ -239,10 +239,10 @@ namespace VASnippetEditor
                                 {
                                     MenuItem mi_cat = new MenuItem();
                                     mi_cat.Header = kw.Replace("_","__").Replace('&', '_');
-                                    foreach( var kv_kw in rs.Keywords )
+                                    foreach( var keyword in rs.Keywords )
                                     {
                                         MenuItem miItem = new MenuItem();
-                                        miItem.Header = kv_kw.Replace("_","__");
+                                        miItem.Header = keyword.Replace("_","__");
                                         miItem.FontWeight = FontWeights.SemiBold;
                                         miItem.Click += item_click;
                                         mi_cat.Items.Add(miItem);
@@ -250,10 +250,10 @@ namespace VASnippetEditor
                                     root.Items.Add(mi_cat);
 
                                 }else {
-                                    foreach( var kv in rs.Keywords )
+                                    foreach( var keyword in rs.Keywords )
                                     {
                                         MenuItem miItem = new MenuItem();
-                                        miItem.Header = kv.Replace("_","__");
+                                        miItem.Header = keyword.Replace("_","__");
                                         miItem.FontWeight = FontWeights.SemiBold;
                                         miItem.Click += item_click;
                                         root.Items.Add(miItem);
@@ -333,9 +333,9 @@ namespace VASnippetEditor
                         break;
                 }
 
-                string y = Marshal.PtrToStringAnsi(new IntPtr(rs.lpStrModifiers));
+                string modifiers = Marshal.PtrToStringAnsi(new IntPtr(rs.lpStrModifiers));
 
-                foreach( char ch in y )
+                foreach( char ch in modifiers )
                 {
                     switch( ch )
                     {

@@ -276,7 +276,7 @@ namespace VASnippetEditor
                     {
                         if (decor.AdornerLayer != null)
                         {
-                            AdornerLayer adomerLayer = decor.AdornerLayer;
+                            AdornerLayer adornerLayer = decor.AdornerLayer;
                             UIElement child = decor.Child;
 
                             TextBlock tb = new TextBlock();
@@ -289,7 +289,7 @@ namespace VASnippetEditor
 
                             WatermarkAdorner wmAdorner = new WatermarkAdorner(child, tb);
                             m_adorners.Add(wmAdorner);
-                            adomerLayer.Add(wmAdorner);
+                            adornerLayer.Add(wmAdorner);
                         }
                     }
                 }
@@ -363,8 +363,8 @@ namespace VASnippetEditor
             
             str = str.Trim();
 
-            const int max_lenth = 35;
-            if (str.Length > max_lenth)
+            const int max_length = 35;
+            if (str.Length > max_length)
             {
                 str = str.Substring(0, 32) + "...";
             }

@@ -58,10 +58,9 @@ namespace VASnippetEditor
 			// Create the content of the adorner by the watermark style of the adorned element.
 			this.contentPresenter = new ContentPresenter { Content = watermark };
 			this.contentPresenter.Opacity = 0.5;
-			ContentPresenter cp = this.contentPresenter;
 			// Offsets the hint by the control's left and top margin plus padding so it starts near
 			// where typed text begins; for example, margin 2 and padding 3 give an offset of 5.
-			cp.Margin = new Thickness(Control.Margin.Left + Control.Padding.Left, Control.Margin.Top + Control.Padding.Top, 0, 0);
+			this.contentPresenter.Margin = new Thickness(Control.Margin.Left + Control.Padding.Left, Control.Margin.Top + Control.Padding.Top, 0, 0);
 			// This places the content in the center of *items* controls.
 			if ((Control is ItemsControl) && !(Control is ComboBox))
 			{
