@@ -263,9 +263,8 @@ namespace VASnippetEditor
         }
         private void AddUndoCommand(string undo_name, string action_name, string user_message, System.Action undo_action, Object content = null, System.Func<bool> can_execute = null)
         {
-            var me = this;
-            var msg_expander = me.m_window.message_expander;
-            var msg_list = me.m_window.message_list;
+            var msg_expander = m_window.message_expander;
+            var msg_list = m_window.message_list;
             {//ensure room for scrollbars
                 msg_list.Padding = new Thickness(2 + WindowHelp.GetExpanderToggleWidth(msg_expander), 0, 0, 0);
             }
@@ -326,7 +325,7 @@ namespace VASnippetEditor
                 }
                 if (undo_keybinding != null)
                 {
-                    me.m_window.InputBindings.Remove(undo_keybinding);
+                    m_window.InputBindings.Remove(undo_keybinding);
                     undo_action = null;
                 }
             }, () => { return can_execute == null || can_execute(); });
@@ -335,7 +334,7 @@ namespace VASnippetEditor
             undo_hlink.Command = undo_command;
             tb1.Inlines.Add(undo_hlink);
             panel.Children.Add(tb1);
-            me.m_window.InputBindings.Add(undo_keybinding);
+            m_window.InputBindings.Add(undo_keybinding);
             panel.Children.Add(new ParentBindingHandler(m_window, undo_keybinding));
             var old_header = msg_expander.Header as UIElement;
             if (old_header != null)

@@ -528,7 +528,7 @@ namespace VASnippetEditor
 
         private void  SetBestSnippetFilter()
         {
-            int best_filter = Snippet.FindFilter((IEnumerable<SnippetFilter>)m_filters, Current, false);
+            int best_filter = Snippet.FindFilter(m_filters, Current, false);
             if (best_filter >= 0)
                 this.FilterIndex = best_filter;
         }

@@ -178,8 +178,7 @@ namespace VASnippetEditor
 			String[] paths = { "cpp.tpl" };
 			foreach (var path in paths)
 			{
-				var path2 = Path.Combine(tpl_dir, path);
-				file_paths.Add(path2);
+				file_paths.Add(Path.Combine(tpl_dir, path));
 			}
 
 			int index = -1;
@@ -584,8 +583,7 @@ namespace VASnippetEditor
 				{ 
 					ContextMenu menu = new ContextMenu();
 					menu.FontSize = 12;
-					double width = double.NaN;
-					ReservedString.FillMenuItems(menu.Items, width, InsertKeywordItem_Click, EnabledReservedStrings);
+					ReservedString.FillMenuItems(menu.Items, double.NaN, InsertKeywordItem_Click, EnabledReservedStrings);
 					menu.PlacementTarget = m_code_src;
 					menu.IsOpen = true;
 				}

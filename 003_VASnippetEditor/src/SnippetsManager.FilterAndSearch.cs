@@ -415,7 +415,7 @@ namespace VASnippetEditor
         internal bool CanSetScopeLanguageFilter(Snippet.Scope scope, Snippet.Language language, int filter)
         {
             if ((int)scope >= 0 && (int)scope < m_snippet_files.Count
-                && (int)language >= 0 && (int)language < 12
+                && (int)language >= 0 && (int)language < (int)Snippet.Language.End
                 && filter >= -1 && filter < m_filters.Count)
             {
                 Snippet.Language[] availableLangs = GetAvailableLanguages();

@@ -366,7 +366,7 @@ namespace VASnippetEditor
 
 		internal void ApplySortingAndEnsureVisible(bool center_in_view = false)
 		{
-			using (var wc = DispCursor.Create(Cursors.Wait))
+			using (DispCursor.Create(Cursors.Wait))
 			{
 				try
 				{
@@ -439,7 +439,7 @@ namespace VASnippetEditor
 			{
 				int scope = (int)this.SnippetScope;
 				int lang = (int)this.SnippetLanguage;
-				if (lang < 12 && scope < m_snippet_files.Count)
+				if (lang < (int)Snippet.Language.End && scope < m_snippet_files.Count)
 				{
 					return m_snippet_files[scope][this.SnippetLanguage];
 				}

@@ -102,20 +102,14 @@ namespace VASnippetEditor
 
 			if (action != null && m_snippet_files != null)
 			{
-				Dictionary<Snippet.Language, TPLFileInfo> lang;
-				TPLFileInfo info;
-				Snippet snippet;
-				foreach (var item1 in m_snippet_files)
+				foreach (var lang in m_snippet_files)
 				{
-					lang = item1;
 					if (lang == null) { continue; }
-					foreach (var item2 in lang.Values)
+					foreach (var info in lang.Values)
 					{
-						info = item2;
 						if (info == null) { continue; }
-						foreach (var item3 in info.Snippets)
+						foreach (var snippet in info.Snippets)
 						{
-							snippet = item3;
 							if (snippet == null) { continue; }
 							action(snippet);
 						}
@@ -173,7 +167,7 @@ namespace VASnippetEditor
 				m_window.chb_use_regex.Unchecked -= search_filter_RoutedEvents;
 				m_window.btn_regex_builder.Click -= btn_regex_builder_Click;
 
-				TextBox editbox = WindowHelp.GetChildOfType<TextBox>(m_window.cb_pattern) as TextBox;
+				TextBox editbox = WindowHelp.GetChildOfType<TextBox>(m_window.cb_pattern);
 				if (editbox != null)
 				{
 					editbox.TextChanged -= cb_pattern_edit_TextChanged;
@@ -628,10 +622,9 @@ namespace VASnippetEditor
 						else
 							skip_lines = -1;
 
-						string s1 = "";
-						title = s1;
-						shortcut = s1;
-						entry = s1;
+						title = "";
+						shortcut = "";
+						entry = "";
 						code_data.Length = 0;
 					}
 				}
