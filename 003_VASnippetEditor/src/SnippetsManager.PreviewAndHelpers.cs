@@ -69,13 +69,13 @@ namespace VASnippetEditor {
 				m_btn_user_input.IsEnabled = enable;
 		}
 
-		#region REGION formatting text
+		#region Formatting text
 
 		static string PrefixBoundaryLettersWithSpaceReplacer(Match m) { return " " + m.Value; }
 
 		#endregion
 
-		#region region cur. undo buttons on several other UI elements
+		#region Buttons and code editor menu handlers
 
 		void SetButtons(bool enable) {
 			if (m_after_cleanup)
