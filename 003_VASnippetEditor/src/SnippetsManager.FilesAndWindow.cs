@@ -113,7 +113,7 @@ namespace VASnippetEditor
 		}
 
 
-		internal void SaveDirtyTemplates(bool sort_bofore_save = true)
+		internal void SaveDirtyTemplates(bool sort_before_save = true)
 		{
 			for (int scope = 0; scope < m_snippet_files.Count; ++scope)
 			{
@@ -122,9 +122,9 @@ namespace VASnippetEditor
 				{
 					if (by_lang_entry.Value.IsWritable)
 					{
-						if (by_lang_entry.Value.IsDirty || (sort_bofore_save && !SnippetComparers.IsSortedBy(by_lang_entry.Value.Snippets, SnippetComparers.ForSave)))
+						if (by_lang_entry.Value.IsDirty || (sort_before_save && !SnippetComparers.IsSortedBy(by_lang_entry.Value.Snippets, SnippetComparers.ForSave)))
 						{
-							if (sort_bofore_save)
+							if (sort_before_save)
 							{
 								by_lang_entry.Value.Snippets.Sort(SnippetComparers.ForSave);
 							}
@@ -152,12 +152,12 @@ namespace VASnippetEditor
 					Directory.CreateDirectory(tpl_dir);
 				}
 
-				String[] assem_names = { "cpp.tpl" };
+				String[] file_names = { "cpp.tpl" };
 
-				foreach (String assem_name in assem_names)
+				foreach (String file_name in file_names)
 				{
 					// Check if file exists, if not create a new one.
-					String file_full_path = Path.Combine(tpl_dir, assem_name);
+					String file_full_path = Path.Combine(tpl_dir, file_name);
 
 					if (!File.Exists(file_full_path))
 					{
@@ -178,8 +178,7 @@ namespace VASnippetEditor
 			String[] paths = { "cpp.tpl" };
 			foreach (var path in paths)
 			{
-				var path2 = Path.Combine(tpl_dir, path);
-				file_paths.Add(path2);
+				file_paths.Add(Path.Combine(tpl_dir, path));
 			}
 
 			int index = -1;
@@ -469,9 +468,9 @@ namespace VASnippetEditor
 			try
 			{
 				Snippet hit = null;
-				for (int try_ = 0; (hit == null) && try_ < 2; ++try_)
+				for (int attempt = 0; (hit == null) && attempt < 2; ++attempt)
 				{
-					StringComparison comparison = try_ == 0 ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase;
+					StringComparison comparison = attempt == 0 ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase;
 					foreach (Snippet snipp in this.m_list_items)
 					{
 						String str = snipp.PrimaryString;
@@ -582,12 +581,11 @@ namespace VASnippetEditor
 				m_code_src.Select(start_and_len.Start, start_and_len.Length);
 				if (str.StartsWith("$") && ReservedString.IsReservedString(str))
 				{ 
-					ContextMenu cm2 = new ContextMenu();
-					cm2.FontSize = 12;
-					double width = double.NaN;
-					ReservedString.FillMenuItems(cm2.Items, width, InsetKeywordItem_Click, EnabledReservedStrings);
-					cm2.PlacementTarget = m_code_src;
-					cm2.IsOpen = true;
+					ContextMenu menu = new ContextMenu();
+					menu.FontSize = 12;
+					ReservedString.FillMenuItems(menu.Items, double.NaN, InsertKeywordItem_Click, EnabledReservedStrings);
+					menu.PlacementTarget = m_code_src;
+					menu.IsOpen = true;
 				}
 			}
 		}

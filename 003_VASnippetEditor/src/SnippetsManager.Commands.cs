@@ -52,11 +52,11 @@ namespace VASnippetEditor
                     IsEnabled = (m_btn_new.IsEnabled),
                     Header = "_New",
                 });
-                subItem_new.Click += delegate(object sende, RoutedEventArgs ab)
+                subItem_new.Click += delegate(object sender, RoutedEventArgs e)
                 {
                     CMD_New_Execute();
                 };
-                m_btn_new.IsEnabledChanged += delegate(object sende, DependencyPropertyChangedEventArgs ab)
+                m_btn_new.IsEnabledChanged += delegate(object sender, DependencyPropertyChangedEventArgs e)
                 {
                     subItem_new.IsEnabled = (m_btn_new.IsEnabled);
                 };
@@ -70,11 +70,11 @@ namespace VASnippetEditor
                     IsEnabled = (m_btn_cut.IsEnabled),
                     Header = "Cu_t",
                 });
-                subItem_cut.Click += delegate(object sende, RoutedEventArgs ab)
+                subItem_cut.Click += delegate(object sender, RoutedEventArgs e)
                 {
                     CMD_Cut_Execute();
                 };
-                m_btn_cut.IsEnabledChanged += delegate(object sende, DependencyPropertyChangedEventArgs ab)
+                m_btn_cut.IsEnabledChanged += delegate(object sender, DependencyPropertyChangedEventArgs e)
                 {
                     subItem_cut.IsEnabled = (m_btn_cut.IsEnabled);
                 };
@@ -88,11 +88,11 @@ namespace VASnippetEditor
                     IsEnabled = (m_btn_copy.IsEnabled),
                     Header = "_Copy",
                 });
-                subItem_copy.Click += delegate(object sende, RoutedEventArgs ab)
+                subItem_copy.Click += delegate(object sender, RoutedEventArgs e)
                 {
                     CMD_Copy_Execute();
                 };
-                m_btn_copy.IsEnabledChanged += delegate(object sende, DependencyPropertyChangedEventArgs ab)
+                m_btn_copy.IsEnabledChanged += delegate(object sender, DependencyPropertyChangedEventArgs e)
                 {
                     subItem_copy.IsEnabled = (m_btn_copy.IsEnabled);
                 };
@@ -106,11 +106,11 @@ namespace VASnippetEditor
                     IsEnabled = (m_btn_paste.IsEnabled),
                     Header = "_Paste",
                 });
-                subItem_paste.Click += delegate(object sende, RoutedEventArgs ab)
+                subItem_paste.Click += delegate(object sender, RoutedEventArgs e)
                 {
                     CMD_Paste_Execute();
                 };
-                m_btn_paste.IsEnabledChanged += delegate(object sende, DependencyPropertyChangedEventArgs ab)
+                m_btn_paste.IsEnabledChanged += delegate(object sender, DependencyPropertyChangedEventArgs e)
                 {
                     subItem_paste.IsEnabled = (m_btn_paste.IsEnabled);
                 };
@@ -124,11 +124,11 @@ namespace VASnippetEditor
                     IsEnabled = (m_btn_delete.IsEnabled),
                     Header = "_Delete",
                 });
-                subItem_delete.Click += delegate(object sende, RoutedEventArgs ab)
+                subItem_delete.Click += delegate(object sender, RoutedEventArgs e)
                 {
                     CMD_Delete_Execute();
                 };
-                m_btn_delete.IsEnabledChanged += delegate(object sende, DependencyPropertyChangedEventArgs ab)
+                m_btn_delete.IsEnabledChanged += delegate(object sender, DependencyPropertyChangedEventArgs e)
                 {
                     subItem_delete.IsEnabled = (m_btn_delete.IsEnabled);
                 };
@@ -165,11 +165,11 @@ namespace VASnippetEditor
                     IsEnabled = (m_btn_user_input.IsEnabled),
                     Header = "_Preview Input Dialog",
                 });
-                subItem_preview_input.Click += delegate(object sende, RoutedEventArgs ab)
+                subItem_preview_input.Click += delegate(object sender, RoutedEventArgs e)
                 {
                     CMD_UserInputPreview_Execute();
                 };
-                m_btn_user_input.IsEnabledChanged += delegate(object sende, DependencyPropertyChangedEventArgs ab)
+                m_btn_user_input.IsEnabledChanged += delegate(object sender, DependencyPropertyChangedEventArgs e)
                 {
                     subItem_preview_input.IsEnabled = (m_btn_user_input.IsEnabled);
                 };
@@ -263,9 +263,8 @@ namespace VASnippetEditor
         }
         private void AddUndoCommand(string undo_name, string action_name, string user_message, System.Action undo_action, Object content = null, System.Func<bool> can_execute = null)
         {
-            var me = this;
-            var msg_expander = me.m_window.message_expander;
-            var msg_list = me.m_window.message_list;
+            var msg_expander = m_window.message_expander;
+            var msg_list = m_window.message_list;
             {//ensure room for scrollbars
                 msg_list.Padding = new Thickness(2 + WindowHelp.GetExpanderToggleWidth(msg_expander), 0, 0, 0);
             }
@@ -326,7 +325,7 @@ namespace VASnippetEditor
                 }
                 if (undo_keybinding != null)
                 {
-                    me.m_window.InputBindings.Remove(undo_keybinding);
+                    m_window.InputBindings.Remove(undo_keybinding);
                     undo_action = null;
                 }
             }, () => { return can_execute == null || can_execute(); });
@@ -335,7 +334,7 @@ namespace VASnippetEditor
             undo_hlink.Command = undo_command;
             tb1.Inlines.Add(undo_hlink);
             panel.Children.Add(tb1);
-            me.m_window.InputBindings.Add(undo_keybinding);
+            m_window.InputBindings.Add(undo_keybinding);
             panel.Children.Add(new ParentBindingHandler(m_window, undo_keybinding));
             var old_header = msg_expander.Header as UIElement;
             if (old_header != null)
@@ -587,7 +586,7 @@ namespace VASnippetEditor
         void CMD_TE_InsertKeyword_Execute()
         {
             ((UIElement)m_code_src).Focus();
-            var ctxMenu = ReservedString.GetContextMenu(this.InsetKeywordItem_Click, this.EnabledReservedStrings);
+            var ctxMenu = ReservedString.GetContextMenu(this.InsertKeywordItem_Click, this.EnabledReservedStrings);
             ctxMenu.PlacementTarget = m_btn_insert_keyword;
             ctxMenu.Placement = PlacementMode.Bottom;
             ctxMenu.IsOpen = true;
