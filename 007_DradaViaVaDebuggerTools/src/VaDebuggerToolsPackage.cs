@@ -719,10 +719,10 @@ namespace DradaVia.VaDebuggerTools
         {
             #region data set
 
-            // asig wraps a fresh SkipEntry, and most setters below write through to that entry. If
+            // hit wraps a fresh SkipEntry, and most setters below write through to that entry. If
             // no existing rule matches this function, that entry becomes the history row's rule
             // object.
-            FuncDesc asig = new FuncDesc(new SkipEntry());
+            FuncDesc hit = new FuncDesc(new SkipEntry());
 
             #endregion data set
 
@@ -741,8 +741,8 @@ namespace DradaVia.VaDebuggerTools
 
             // New entries start local and disabled, so recording a function never makes the
             // debugger skip it until the user turns its rule on.
-            asig.skip_global = false;
-            asig.skip_enabled = false;
+            hit.skip_global = false;
+            hit.skip_enabled = false;
 
             // The DTE path is used for mode changes. It gives real file names, line numbers and
             // depth, which the engine path below has to work out from the function name.
@@ -779,23 +779,23 @@ namespace DradaVia.VaDebuggerTools
 
                 // DTE frames give a single name, so the full name and the short name start out
                 // equal.
-                asig.full_func_name = asig.func_name = frame.FunctionName;
-                asig.last_action = actions[reason];
-                asig.last_time = DateTime.Now;
-                asig.language = frame.Language;
-                asig.depth = frame.Depth;
-                asig.filename = frame.FileName;
+                hit.full_func_name = hit.func_name = frame.FunctionName;
+                hit.last_action = actions[reason];
+                hit.last_time = DateTime.Now;
+                hit.language = frame.Language;
+                hit.depth = frame.Depth;
+                hit.filename = frame.FileName;
                 // The relative form is kept only when it differs from the absolute path, compared
                 // case-insensitively. When MakeRelative could not shorten the path, filename_rel
                 // is null and is_relative_filename stays false.
-                asig.filename_rel = try_relative_to_solution(asig.filename, true);
-                if (asig.filename_rel != null && String.Compare(asig.filename, asig.filename_rel, true) == 0)
-                    asig.filename_rel = null;
-                asig.line_number = (uint)frame.LineNumber;
-                asig.module = frame.Module;
-                asig.stale_code = false;
-                asig.has_debug_info = true;
-                asig.description = @"desc";
+                hit.filename_rel = try_relative_to_solution(hit.filename, true);
+                if (hit.filename_rel != null && String.Compare(hit.filename, hit.filename_rel, true) == 0)
+                    hit.filename_rel = null;
+                hit.line_number = (uint)frame.LineNumber;
+                hit.module = frame.Module;
+                hit.stale_code = false;
+                hit.has_debug_info = true;
+                hit.description = @"desc";
             }
             #endregion vanilla thread
 
@@ -881,20 +881,20 @@ namespace DradaVia.VaDebuggerTools
                     }
                 }
 
-                asig.full_func_name = asig.func_name = fi.m_bstrFuncName;
-                asig.last_action = actions[reason];
-                asig.last_time = DateTime.Now;
-                asig.language = fi.m_bstrLanguage;
+                hit.full_func_name = hit.func_name = fi.m_bstrFuncName;
+                hit.last_action = actions[reason];
+                hit.last_time = DateTime.Now;
+                hit.language = fi.m_bstrLanguage;
                 // Starting values for the engine path. "-" is shown as the file when no document
                 // context is available, and the line stays 0 unless it can be read from the
                 // function name below.
-                asig.depth = 0;
-                asig.filename = "-";
-                asig.filename_rel = "";
-                asig.line_number = 0;
-                asig.stale_code = fi.m_fStaleCode != 0;
-                asig.has_debug_info = fi.m_fHasDebugInfo != 0;
-                asig.module = fi.m_bstrModule;
+                hit.depth = 0;
+                hit.filename = "-";
+                hit.filename_rel = "";
+                hit.line_number = 0;
+                hit.stale_code = fi.m_fStaleCode != 0;
+                hit.has_debug_info = fi.m_fHasDebugInfo != 0;
+                hit.module = fi.m_bstrModule;
 
                 // fetch the file name
                 if (fi.m_pFrame != null)
@@ -921,10 +921,10 @@ namespace DradaVia.VaDebuggerTools
                             pCxt.GetName(enum_GETNAME_TYPE.GN_FILENAME, out pbstrName);
                             if (pbstrName != null)
                             {
-                                asig.filename = pbstrName;
-                                asig.filename_rel = try_relative_to_solution(asig.filename, true);
-                                if (asig.filename_rel != null && String.Compare(asig.filename, asig.filename_rel, true) == 0)
-                                    asig.filename_rel = null;
+                                hit.filename = pbstrName;
+                                hit.filename_rel = try_relative_to_solution(hit.filename, true);
+                                if (hit.filename_rel != null && String.Compare(hit.filename, hit.filename_rel, true) == 0)
+                                    hit.filename_rel = null;
                             }
                         }
                     }
@@ -945,8 +945,8 @@ namespace DradaVia.VaDebuggerTools
                 }
                 if(name_parts.Length >= 1)
                 {
-                    asig.func_name = name_parts[0];
-                    asig.full_func_name = asig.func_name;
+                    hit.func_name = name_parts[0];
+                    hit.full_func_name = hit.func_name;
                 }
                 // "where" is the part count that holds the number: 3 for the space split and 2 for
                 // the " Line " split. A part that is not a number leaves line_number at 0.
@@ -954,7 +954,7 @@ namespace DradaVia.VaDebuggerTools
                 {
                     try
                     {
-                        asig.line_number = uint.Parse(name_parts[where - 1]);
+                        hit.line_number = uint.Parse(name_parts[where - 1]);
                     }
                     catch (Exception)
                     {
@@ -975,19 +975,19 @@ namespace DradaVia.VaDebuggerTools
                 bool skips_changed = false;
                 // find_skip matches key(), meaning full_func_name, against every entry in config.skips,
                 // including default rows whose key is the bulleted name.
-                SkipEntry skip = config.find_skip(asig.full_func_name);
+                SkipEntry skip = config.find_skip(hit.full_func_name);
                 if (skip == null)
-                    skip = asig.se;
+                    skip = hit.se;
                 else
-                    skips_changed |= skip.merge(asig.se);
+                    skips_changed |= skip.merge(hit.se);
 
                 bool history_changed = false;
                 // Only exact full-name matches are used, so "ns::f" and "ns::f(int)" get separate
                 // rows.
-                FuncDesc entry = config.find_last_bug_at(asig.full_func_name, false);
+                FuncDesc entry = config.find_last_bug_at(hit.full_func_name, false);
                 if (entry == null)
                 {
-                    entry = asig;
+                    entry = hit;
                     entry.set_skip(skip);
                     history_changed = true;
                 }
@@ -997,7 +997,7 @@ namespace DradaVia.VaDebuggerTools
                     // therefore its file and line, while copy brings over only the timing fields
                     // of this hit.
                     config.history.Remove(entry);
-                    history_changed |= entry.copy(asig);
+                    history_changed |= entry.copy(hit);
                     // Always true, so even a repeated hit refreshes the view and moves the
                     // selection to the top row.
                     history_changed = true;
