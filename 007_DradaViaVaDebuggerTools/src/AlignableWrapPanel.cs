@@ -129,25 +129,25 @@ namespace DradaVia.VaDebuggerTools
             {
                 var child = children[i];
 
-                HorizontalAlignment? pha = null;
+                HorizontalAlignment? forced_alignment = null;
                 // The first child, and any child sharing its alignment, is forced to the left
                 // group, so a line's alignment is set by children that differ from its first.
                 if (i == start)
                 {
-                    pha = HorizontalAlignment.Left;
+                    forced_alignment = HorizontalAlignment.Left;
                 }
                 else if ((child is FrameworkElement) && (children[start] is FrameworkElement) && ((child as FrameworkElement).HorizontalAlignment == (children[start] as FrameworkElement).HorizontalAlignment))
                 {
-                    pha = HorizontalAlignment.Left;
+                    forced_alignment = HorizontalAlignment.Left;
                 }
 
-                HorizontalAlignment actual_hor_alignment = (pha == null) ? HorizontalContentAlignment : pha ?? default(HorizontalAlignment);
+                HorizontalAlignment actual_hor_alignment = (forced_alignment == null) ? HorizontalContentAlignment : forced_alignment ?? default(HorizontalAlignment);
                 var feChild = child as FrameworkElement;
                 if (feChild != null)
                 {
                     // For framework elements their own HorizontalAlignment wins over the panel's
                     // HorizontalContentAlignment.
-                    actual_hor_alignment = (pha == null) ? feChild.HorizontalAlignment : pha ?? default(HorizontalAlignment);
+                    actual_hor_alignment = (forced_alignment == null) ? feChild.HorizontalAlignment : forced_alignment ?? default(HorizontalAlignment);
                 }
 
                 // Stretch has no group in the dictionary and is rejected explicitly.

@@ -116,9 +116,9 @@ namespace DradaVia.VaDebuggerTools {
                     ii++;
                 }
                 if (!indices_reset) {
-                    int iii = 0;
+                    int position = 0;
                     foreach (var c in new List<GridViewColumn>(l.view.Columns.OrderBy(c => (l.indices.ContainsKey(c.Header.ToString()) != false ? l.indices[c.Header.ToString()] : 100)))) {
-                        l.view.Columns.Move(l.view.Columns.IndexOf(c), iii++);
+                        l.view.Columns.Move(l.view.Columns.IndexOf(c), position++);
                     }
                 }
                 l.view.Columns.CollectionChanged += delegate (object s, NotifyCollectionChangedEventArgs e) {
@@ -457,17 +457,17 @@ namespace DradaVia.VaDebuggerTools {
         }
 
         private void onSelectionChanged_skips(object sender, System.Windows.Controls.SelectionChangedEventArgs args) {
-            var is1 = skip_list.SelectedItems.Count > 0;
-            if (is1) {
+            var can_delete = skip_list.SelectedItems.Count > 0;
+            if (can_delete) {
                 foreach (dynamic item in skip_list.SelectedItems) {
                     if (item.is_default) {
-                        is1 = false;
+                        can_delete = false;
                         break;
                     }
                 }
             }
-            if (delete_skips.IsEnabled != is1) {
-                delete_skips.IsEnabled = is1;
+            if (delete_skips.IsEnabled != can_delete) {
+                delete_skips.IsEnabled = can_delete;
             }
         }
 
