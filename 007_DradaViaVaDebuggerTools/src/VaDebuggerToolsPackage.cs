@@ -856,7 +856,7 @@ namespace DradaVia.VaDebuggerTools
                     string engineName;
                     Guid engineGuid;
                     int hr = pProgram.GetEngineInfo(out engineName, out engineGuid);
-                    if (0 == hr)
+                    if (VSConstants.S_OK == hr)
                     {
                         // IndexOf uses a case-sensitive, culture-aware comparison, so only engine
                         // names containing "Managed" with that capitalization are rejected.
